@@ -1,0 +1,8 @@
+/// <summary>
+/// None is 0, so an unset zone type field reads as None.
+/// </summary>
+public enum ADCVideoZoneType {
+	None,
+	Interstitial,
+	V4VC
+}

@@ -89,7 +89,8 @@ public enum LevelState
 	BetweenWaves,
 	MultiplayerDeath,
 	End,
-	Disconnect
+	Disconnect,
+	BossWave
 }
 #endregion
 
@@ -187,7 +188,8 @@ public enum PurchaseState
 {
 	None,
 	Completed,
-	Failed
+	Failed,
+	Outcome
 }
 #endregion
 

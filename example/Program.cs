@@ -24,6 +24,7 @@ public static class Program
 			}
 		}
 		Directory.CreateDirectory(data);
+		Directory.SetCurrentDirectory(data);
 		EngineHost.DataPath = data;
 		Scenes.RegisterAll();
 		EngineHost.LoadScene(scene);

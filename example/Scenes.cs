@@ -11,6 +11,7 @@ public static partial class Scenes
 	public static void RegisterAll()
 	{
 		EngineHost.RegisterScene("menu", Menu);
+		EngineHost.RegisterScene("visibility", Visibility);
 		RegisterLevels();
 		RegisterPun();
 	}
@@ -58,5 +59,25 @@ public static partial class Scenes
 		m.disableObjects = new[] { new GameObject("Menu Zombies"), new GameObject("Logo") };
 		SetupMenuShop(menu, m.skin, m);
 		new GameObject("ScreenshotManager").AddComponent<ScreenshotManager>();
+	}
+
+	// The VisibilityCheck tool's own scene: a wall in front of the camera, a box hidden behind it and a box
+	// outside the field of view.
+	static void Visibility()
+	{
+		MainCamera().gameObject.AddComponent<VisibilityCheck>();
+		Mesh("Wall", new Vector3(0, 0, 10), new Vector3(40, 40, 1));
+		Mesh("Hidden Box", new Vector3(0, 0, 20), Vector3.one);
+		Mesh("Side Box", new Vector3(0, 0, -10), Vector3.one);
+	}
+
+	public static GameObject Mesh(string name, Vector3 position, Vector3 size)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = position;
+		go.AddComponent<MeshRenderer>().size = size;
+		go.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material(new Shader { name = "Diffuse" }) };
+		go.AddComponent<BoxCollider>().size = size;
+		return go;
 	}
 }

@@ -39,6 +39,9 @@ public class ToolsTests
 	public void ScreenshotsAreNumberedOnAcrossRestartsAndKeptOnSceneLoads()
 	{
 		Harness.Start("menu");
+		string cwd = Directory.GetCurrentDirectory();
+		// The tool also makes its Windows folder name relative to the working folder, as the example's data folder.
+		Directory.SetCurrentDirectory(EngineHost.DataPath);
 		Harness.Key(KeyCode.Z);
 		Program.Run("mouse 1");
 		string folder = Path.Combine(EngineHost.DataPath, "Screenshots", "Res1280x720");
@@ -51,6 +54,7 @@ public class ToolsTests
 		Harness.Key(KeyCode.Z);
 		Assert.True(File.Exists(Path.Combine(folder, "S3.png")));
 		Assert.Equal(4, PlayerPrefs.GetInt("pId"));
+		Directory.SetCurrentDirectory(cwd);
 	}
 
 	[Fact]

@@ -142,6 +142,7 @@ public static partial class Scenes
 		go.AddComponent<AudioSource>();
 		barrier.maxHealth = 100f;
 		barrier.boards = Child("Boards", go, Vector3.zero);
+		barrier.boards.AddComponent<BoxCollider>().size = new Vector3(1, 3, 6);
 		barrier.soundFX = new[] { Clip("barrierDrop"), Clip("barrierHit"), Clip("barrierRestore") };
 		Area(name + " Break Area", Strings.TagBreakTrigger, TriggerType.Break, barrier, position + new Vector3(Mathf.Sign(position.x) * 2, 0, 0));
 		Area(name + " Repair Area", Strings.TagRepairTrigger, TriggerType.Repair, barrier, position - new Vector3(Mathf.Sign(position.x) * 2, 0, 0));

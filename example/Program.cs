@@ -84,7 +84,7 @@ public static class Program
 				EngineHost.MouseUp(int.Parse(rest));
 				EngineHost.Step();
 				break;
-			case "press": Press(rest); break;
+			case "press": Press(a[0], a.Length > 1 ? F(a[1]) : 0f); break;
 			case "objects": Objects(); break;
 			case "hit": Hit(ById(a[0]), F(a[1]), a.Length > 2 && a[2] == "head"); break;
 			case "event":
@@ -95,10 +95,10 @@ public static class Program
 				break;
 			case "enter":
 			case "exit":
-				GameObject x = ById(a[0]), y = ById(a[1]);
+				Collider x = ById(a[0]).GetComponentInChildren<Collider>(), y = ById(a[1]).GetComponentInChildren<Collider>();
 				string message = p[0] == "enter" ? "OnTriggerEnter" : "OnTriggerExit";
-				y.SendMessage(message, x.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-				x.SendMessage(message, y.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+				y.SendMessage(message, x, SendMessageOptions.DontRequireReceiver);
+				x.SendMessage(message, y, SendMessageOptions.DontRequireReceiver);
 				EngineHost.Step();
 				break;
 			case "move": ById(a[0]).transform.position = new Vector3(F(a[1]), F(a[2]), F(a[3])); EngineHost.Step(); break;
@@ -123,12 +123,13 @@ public static class Program
 		EngineHost.Step();
 	}
 
-	// An on-screen EasyButton of the level, pressed and released.
-	public static void Press(string name)
+	// An on-screen EasyButton of the level, held for some seconds (a tap when 0), then released.
+	public static void Press(string name, float seconds = 0f)
 	{
 		EasyButton button = UnityEngine.Object.FindObjectsOfType<EasyButton>().FirstOrDefault(b => string.Equals(b.name, name, StringComparison.OrdinalIgnoreCase));
 		if(button == null) throw new ArgumentException("no button " + name);
-		button.Press();
+		button.Press(seconds);
+		EngineHost.Run(seconds);
 		EngineHost.Step();
 	}
 
@@ -150,7 +151,10 @@ public static class Program
 	static void Objects()
 	{
 		foreach(GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
-			Console.WriteLine(go.GetInstanceID() + " " + go.name + " " + go.transform.position + (go.activeSelf ? string.Empty : " inactive"));
+		{
+			Collider c = go.GetComponentInChildren<Collider>();
+			Console.WriteLine(go.GetInstanceID() + " " + go.name + " " + (c != null ? c.transform.position : go.transform.position) + (go.activeSelf ? string.Empty : " inactive"));
+		}
 	}
 
 	public static void Show()

@@ -1148,6 +1148,8 @@ public class LevelManager : MonoBehaviour {
 			if(instantRevives > 0)
 			{
 				if(GUI.Button(new Rect(gridWidth * 10, gridHeight * 14.5f, gridWidth * 20, gridHeight * 3), "USE INSTANT REVIVE x" + instantRevives)){
+					instantRevives -= 1;
+					PlayerPrefs.SetInt("InstaRevive", instantRevives);
 					RevivePlayerSingle();
 				}
 			}

@@ -60,7 +60,7 @@ public class ZombieManager : MonoBehaviour {
 			if(barrier.isDown)
 				StopBreaking();
 		}
-		else if(zombieState != ZombieState.Dead && barrier == null){
+		else if(zombieState != ZombieState.Dead){
 			ChasePlayer();
 		}
 	}
@@ -99,10 +99,7 @@ public class ZombieManager : MonoBehaviour {
 			nextLocationCheck = Time.time + Constants.PlayerLocationCheckTimeout;
 			target = NearestPlayer();
 		}
-		if(target == null)
-			return;
-		
-		if(Vector3.Distance(transform.position, target.position) <= agent.stoppingDistance){
+		if(target != null && Vector3.Distance(transform.position, target.position) <= agent.stoppingDistance){
 			zombieState = ZombieState.Attacking;
 			agent.Stop();
 			// A new attack is chosen every ZombieAttackTimeout seconds; its animation event hurts.
@@ -113,9 +110,13 @@ public class ZombieManager : MonoBehaviour {
 			}
 		}
 		else{
+			// On the way the barrier comes first, once passed the player.
 			zombieState = ZombieState.Walking;
 			animator.SetBool(ZombieAnimStates.attack, false);
-			agent.SetDestination(target.position);
+			if(barrier != null)
+				agent.SetDestination(barrier.transform.position);
+			else if(target != null)
+				agent.SetDestination(target.position);
 		}
 	}
 

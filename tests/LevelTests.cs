@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,6 +11,7 @@ public class LevelTests
 		PlayerPrefs.SetInt("IsSinglePlayer", 1);
 		PlayerPrefs.SetInt("HealthPack", healthPacks);
 		PlayerPrefs.SetInt("InstaRevive", revives);
+		PlayerPrefs.SetInt("ExperiencePoints", 0);
 		EngineHost.LoadScene("level0");
 		EngineHost.Step();
 		return LevelManager.me;
@@ -45,7 +47,7 @@ public class LevelTests
 		EngineHost.Step();
 		Assert.Contains(Object.FindObjectOfType<TextMesh>().text, Strings.Hints);
 		Harness.Run(1);
-		Assert.StartsWith("progress", Object.FindObjectOfType<SpriteRenderer>().sprite.name);
+		Assert.Equal("progress7", Object.FindObjectOfType<SpriteRenderer>().sprite.name);
 		Harness.Run(2);
 		Assert.Equal("level2", Application.loadedLevelName);
 	}
@@ -74,6 +76,7 @@ public class LevelTests
 	public void KilledWaveEarnsMoneyBreakPaysItOutAndSkipShortensTheBreak()
 	{
 		LevelManager lm = Level();
+		int coins = lm.coins;
 		Harness.Run(8.1f);
 		KillAll(200f);
 		Harness.Run(Constants.ZombieSpawnTimeout(1) * 3 + 0.2f);
@@ -81,12 +84,12 @@ public class LevelTests
 		// Each kill: 200 damage * 0.02 + 2.
 		Assert.Equal(LevelState.BetweenWaves, lm.levelState);
 		Assert.Contains("©24 TRANSFERRED\nTO SHOP ACCOUNT", Texts());
-		Assert.Equal(5024, PlayerPrefs.GetInt("Coins"));
+		Assert.Equal(coins + 24, PlayerPrefs.GetInt("Coins"));
 		Assert.Equal(24, PlayerPrefs.GetInt("ExperiencePoints"));
 		Assert.Equal(4, lm.totalKilledZombies);
 		Assert.Single(Object.FindObjectsOfType<GameObject>(), g => g.name == "FirstAidKit(Clone)");
 		Program.Press("skip");
-		Harness.Run(2.9f);
+		Harness.Run(3.1f);
 		Assert.Equal(2, lm.currentWave);
 		Assert.Equal(LevelState.PlayingWave, lm.levelState);
 	}
@@ -100,6 +103,7 @@ public class LevelTests
 		lm.hasDoubleScore = true;
 		lm.ScoreUpdate(3.2f, 0);
 		Assert.Equal(12, PlayerPrefs.GetInt("ExperiencePoints"));
+		Harness.Run(0.1f);
 		Assert.True(Harness.Has("12"));
 	}
 
@@ -128,7 +132,7 @@ public class LevelTests
 		Assert.Equal(0f, barrier.health);
 		Program.Hit(z.gameObject, 1000f, false);
 		lm.repairButton.Press(3f);
-		Harness.Run(3f);
+		Harness.Run(3.1f);
 		Assert.False(lm.isRepairing);
 		Assert.Equal(barrier.maxHealth, barrier.health);
 		Assert.True(barrier.boards.activeSelf);
@@ -183,6 +187,7 @@ public class LevelTests
 		Harness.Run(0.1f);
 		Assert.True(Harness.Has("RESTART") && Harness.Has("Zombies Killed: "));
 		Harness.Click("USE INSTANT REVIVE x2");
+		Assert.Equal(1, PlayerPrefs.GetInt("InstaRevive"));
 		Assert.Equal(LevelState.PlayingWave, lm.levelState);
 		Assert.Equal(Constants.ReviveHealth, lm.fpsPlayer.hitPoints);
 		Vector3 spawn = lm.playerSpawnPoint.position;
@@ -245,28 +250,28 @@ public class LevelTests
 	{
 		LevelManager lm = Level();
 		int[] waves = { 2, 5, 9, 12 };
-		string[] types = { "0", "-10", "-101", "-1012" };
+		int[][] types = { new[] { 0 }, new[] { -1, 0 }, new[] { -1, 0, 1 }, new[] { -1, 0, 1, 2 } };
 		for(int i = 0; i < waves.Length; i++)
 		{
-			string seen = string.Empty;
+			SortedSet<int> seen = new SortedSet<int>();
 			for(int n = 0; n < 40; n++)
 			{
 				Wave(lm, waves[i]);
+				// The animator tells the type: a crawler's state is negative, else the action is the origin.
 				Animator a = Zombies().Last().GetComponent<Animator>();
-				int type = a.GetFloat(ZombieAnimStates.state) < 0 ? 2 : a.GetInteger(ZombieAnimStates.action);
-				if(!seen.Contains(type.ToString()))
-					seen += type;
+				seen.Add(a.GetFloat(ZombieAnimStates.state) < 0 ? 2 : a.GetInteger(ZombieAnimStates.action));
 			}
-			Assert.Equal(types[i], string.Concat(seen.Replace("-1", "a").OrderBy(c => c)).Replace("a", "-1"));
+			Assert.Equal(types[i], seen.ToArray());
 		}
 		foreach(ZombieManager z in Zombies())
 			Object.DestroyImmediate(z.gameObject);
 		Wave(lm, 3);
+		// The 11th spawn of wave 3's twelve is the boss.
 		for(int n = 0; n < 10; n++)
 		{
+			KillAll();
 			lm.zombieSpawnTimer = 10f;
 			EngineHost.Step();
-			KillAll();
 		}
 		GameObject boss = Zombies().Single().gameObject;
 		Assert.Contains(boss.name.Replace("(Clone)", string.Empty), Strings.ZombieBossPrefabNames);

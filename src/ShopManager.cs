@@ -226,9 +226,9 @@ public class ShopManager : MonoBehaviour
 
 	void OnGUI()
 	{
-		// The shop is drawn only between waves or during a boss wave, and in multiplayer only once
-		// inside a room; otherwise it is forced closed.
-		if((LevelManager.me.levelState == LevelState.BetweenWaves || LevelManager.me.levelState == LevelState.BossWave) && (LevelManager.me.isSinglePlayer || (!LevelManager.me.isSinglePlayer && PhotonNetwork.inRoom)))
+		// The shop is drawn only before the first wave, between waves or during a boss wave, and in
+		// multiplayer only once inside a room; otherwise it is forced closed.
+		if((LevelManager.me.levelState == LevelState.Starting || LevelManager.me.levelState == LevelState.BetweenWaves || LevelManager.me.levelState == LevelState.BossWave) && (LevelManager.me.isSinglePlayer || (!LevelManager.me.isSinglePlayer && PhotonNetwork.inRoom)))
 		{
 			if(!LevelManager.me.isPaused)
 			{

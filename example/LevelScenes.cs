@@ -101,7 +101,7 @@ public static partial class Scenes
 		lm.healthPackButton = Button("healthpack", lm.UseHealthPack);
 		lm.repairButton = Button("repair", () => lm.isRepairing = true, () => lm.isRepairing = false);
 		lm.reloadButton = Button("reload");
-		lm.fireButton = Button("fire");
+		lm.fireButton = Button("fire", () => lm.playerWeapons.CurrentWeaponBehaviorComponent.shooting = true, () => lm.playerWeapons.CurrentWeaponBehaviorComponent.shooting = false);
 		lm.secondaryFireButton = Button("secondaryfire");
 		lm.switchWeaponsButton = Button("switch");
 		lm.talkButton = Button("talk");

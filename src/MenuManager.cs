@@ -986,7 +986,9 @@ public class MenuManager : MonoBehaviour
 				// Joinable rooms.
 				if (filteredJoinableRooms.Length > 0)
 				{
-					PhotonNetwork.JoinRoom(filteredJoinableRooms[Random.Range(0, filteredJoinableRooms.Length)].name);
+					RoomInfo room = filteredJoinableRooms[Random.Range(0, filteredJoinableRooms.Length)];
+					PlayerPrefs.SetInt("LevelToBeLoaded", (int)room.customProperties["level"]);
+					PhotonNetwork.JoinRoom(room.name);
 				}
 				
 				// No joinable rooms.

@@ -24,7 +24,6 @@ public static class PhotonNetwork
 		public ConcurrentQueue<object[]> inbox = new ConcurrentQueue<object[]>();
 	}
 
-	public static PhotonLogLevel logLevel;
 	public static TypedLobby lobby = TypedLobby.Default;
 	public static PhotonPlayer player = new PhotonPlayer(true, -1, "");
 	public static Room room { get; private set; }
@@ -51,7 +50,9 @@ public static class PhotonNetwork
 	public static bool ConnectUsingSettings(string version)
 	{
 		Hook();
-		if(conn != null) return false;
+		if(conn != null && !conn.requested) return false;
+		connected = insideLobby = false;
+		LeftRoom();
 		string[] address = (Environment.GetEnvironmentVariable("PHOTON_SERVER") ?? "127.0.0.1:5055").Split(':');
 		Connection c = conn = new Connection();
 		new Thread(() => Receive(c, address[0], int.Parse(address[1]))) { IsBackground = true }.Start();
@@ -84,6 +85,7 @@ public static class PhotonNetwork
 		Connection c = conn;
 		if(c == null) return;
 		c.requested = true;
+		connected = false;
 		c.tcp.Close();
 	}
 
@@ -231,13 +233,12 @@ public static class PhotonNetwork
 				if(v == null || !v.isMine || !v.gameObject.activeInHierarchy) continue;
 				PhotonStream s = new PhotonStream(true, null);
 				v.Serialize(s, player);
-				if(s.Count > 0) Send("ser", v.viewID, s.data.ToArray());
+				if(s.data.Count > 0) Send("ser", v.viewID, s.data.ToArray());
 			}
 	}
 
 	static void Handle(Connection c, object[] m)
 	{
-		if(Environment.GetEnvironmentVariable("PDEBUG") != null) Console.WriteLine("<< " + string.Join(",", m));
 		switch((string)m[0])
 		{
 			case "connected":

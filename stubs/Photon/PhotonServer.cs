@@ -90,6 +90,8 @@ public static class PhotonServer
 	static void Handle(Peer peer, object[] m)
 	{
 		GameRoom room = peer.room;
+		// room operations that arrive after leaving are dropped
+		if(room == null && Array.IndexOf(new[] { "roomprops", "flags", "inst", "destroy", "rpc" }, m[0]) >= 0) return;
 		switch((string)m[0])
 		{
 			case "ping":
@@ -97,8 +99,9 @@ public static class PhotonServer
 				return;
 			case "lobby":
 				peer.lobby = (string)m[1];
+				Lists();
 				peer.Send("lobby");
-				break;
+				return;
 			case "create":
 			{
 				string name = (string)m[1];

@@ -10,9 +10,8 @@ public enum PhotonTargets { All, Others }
 public class TypedLobby
 {
 	public string Name;
-	public LobbyType Type;
 	public static readonly TypedLobby Default = new TypedLobby("", LobbyType.Default);
-	public TypedLobby(string name, LobbyType type) { Name = name; Type = type; }
+	public TypedLobby(string name, LobbyType type) { Name = name; }
 }
 
 public class RoomOptions
@@ -54,8 +53,6 @@ public class PhotonPlayer
 			if(p.ID == id) return p;
 		return null;
 	}
-
-	public override string ToString() { return "#" + ID + " '" + nick + "'"; }
 }
 
 public class RoomInfo
@@ -92,8 +89,7 @@ public class Room : RoomInfo
 public class PhotonMessageInfo
 {
 	public readonly PhotonPlayer sender;
-	public readonly PhotonView photonView;
-	public PhotonMessageInfo(PhotonPlayer sender, PhotonView view) { this.sender = sender; photonView = view; }
+	public PhotonMessageInfo(PhotonPlayer sender) { this.sender = sender; }
 }
 
 public class PhotonStream
@@ -101,9 +97,7 @@ public class PhotonStream
 	internal List<object> data = new List<object>();
 	int next;
 	public readonly bool isWriting;
-	public bool isReading { get { return !isWriting; } }
 	public PhotonStream(bool write, object[] incoming) { isWriting = write; if(incoming != null) data.AddRange(incoming); }
-	public int Count { get { return data.Count; } }
 	public void SendNext(object o) { data.Add(o); }
 	public object ReceiveNext() { return data[next++]; }
 }
@@ -172,7 +166,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 					Type type = ps[i].ParameterType;
 					call[i] = args[i] is Enum || (type.IsEnum && args[i] != null) ? (type.IsEnum ? Enum.ToObject(type, Convert.ToInt32(args[i])) : Convert.ToInt32(args[i])) : args[i];
 				}
-				if(info) call[args.Length] = new PhotonMessageInfo(sender, this);
+				if(info) call[args.Length] = new PhotonMessageInfo(sender);
 				try
 				{
 					m.Invoke(mb, call);
@@ -195,7 +189,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 			if(m == null || !mb.enabled) continue;
 			try
 			{
-				m.Invoke(mb, new object[] { stream, new PhotonMessageInfo(sender, this) });
+				m.Invoke(mb, new object[] { stream, new PhotonMessageInfo(sender) });
 			}
 			catch(TargetInvocationException e)
 			{

@@ -170,7 +170,7 @@ public static partial class Scenes
 		GameObject player = Child("Player", fps, Vector3.zero);
 		player.tag = Strings.TagPlayer;
 		player.layer = 11;
-		player.AddComponent<CapsuleCollider>().size = new Vector3(1, 2, 1);
+		player.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
 		player.AddComponent<FPSPlayer>();
 		player.AddComponent<InputControl>();
 		player.AddComponent<Ironsights>();
@@ -185,7 +185,7 @@ public static partial class Scenes
 		root.AddComponent<WalkieTalkie>();
 		GameObject body = Child("SWAT", root, Vector3.zero);
 		body.AddComponent<Animator>();
-		body.AddComponent<CapsuleCollider>().size = new Vector3(1, 2, 1);
+		body.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
 		Child("Name", body, new Vector3(0, 2.2f, 0)).AddComponent<TextMesh>();
 		swat.fireAS = body.AddComponent<AudioSource>();
 		swat.reloadAS = Child("Reload Sound", body, Vector3.zero).AddComponent<AudioSource>();
@@ -217,7 +217,7 @@ public static partial class Scenes
 		go.AddComponent<NavMeshAgent>().stoppingDistance = 1.5f;
 		go.AddComponent<AudioSource>();
 		go.AddComponent<Rigidbody>().isKinematic = true;
-		CapsuleCollider body = go.AddComponent<CapsuleCollider>();
+		BoxCollider body = go.AddComponent<BoxCollider>();
 		body.center = new Vector3(0, 1, 0);
 		body.size = new Vector3(0.8f, 2, 0.8f);
 		ZombieManager manager = go.AddComponent<ZombieManager>();

@@ -10,7 +10,6 @@ namespace UnityEngine
 	public class Texture2D : Texture { public Texture2D(int w, int h) { width = w; height = h; } }
 	public class Sprite : Object { }
 	public class AudioClip : Object { public float length = 1; }
-	public class TextAsset : Object { public string text = string.Empty; }
 	public class Shader : Object { }
 	public class Material : Object
 	{
@@ -27,16 +26,12 @@ namespace UnityEngine
 		public Bounds bounds { get { return new Bounds(transform.position + center, Vector3.Scale(size, transform.lossyScale)); } }
 	}
 	public class BoxCollider : Collider { }
-	public class SphereCollider : Collider { }
-	public class CapsuleCollider : Collider { }
-	public class MeshCollider : Collider { }
 	public class Collider2D : Component
 	{
 		public Vector3 center, size = Vector3.one;
 		public bool enabled = true;
 		public Bounds bounds { get { return new Bounds(transform.position + center, Vector3.Scale(size, transform.lossyScale)); } }
 	}
-	public class BoxCollider2D : Collider2D { }
 
 	public class Renderer : Component
 	{
@@ -45,7 +40,6 @@ namespace UnityEngine
 		public Material[] sharedMaterials = new Material[0];
 		[NonSerialized] Material[] instances;
 		public Bounds bounds { get { return new Bounds(transform.position + center, Vector3.Scale(size, transform.lossyScale)); } }
-		public Material material { get { return materials.FirstOrDefault(); } }
 		public Material[] materials
 		{
 			get
@@ -56,7 +50,6 @@ namespace UnityEngine
 		}
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
 	public class SpriteRenderer : Renderer { public Sprite sprite; }
 
 	public class Rigidbody : Component
@@ -64,14 +57,12 @@ namespace UnityEngine
 		public bool useGravity = true, isKinematic;
 		public Vector3 velocity;
 		public void AddForce(Vector3 force) { velocity += force; }
-		public void AddForceAtPosition(Vector3 force, Vector3 position) { velocity += force; }
 	}
 
 	public struct AnimatorStateInfo
 	{
 		public int nameHash;
 		public float normalizedTime;
-		public bool IsName(string name) { return nameHash == Animator.StringToHash(name); }
 	}
 
 	public class Animator : Behaviour
@@ -117,32 +108,28 @@ namespace UnityEngine
 	public class NavMeshAgent : Behaviour
 	{
 		public Vector3 destination;
-		public float speed = 3.5f, stoppingDistance, angularSpeed = 120;
-		public bool isStopped, updateRotation = true;
+		public float speed = 3.5f, stoppingDistance;
+		public bool isStopped;
 		public bool SetDestination(Vector3 target) { destination = target; isStopped = false; return true; }
 		public void Stop() { isStopped = true; }
-		public void Resume() { isStopped = false; }
 		public float remainingDistance { get { return Vector3.Distance(transform.position, destination); } }
-		public void Warp(Vector3 position) { transform.position = position; }
 	}
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1, pitch = 1;
-		public bool loop, playOnAwake;
+		public float volume = 1;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
 		public void Pause() { isPlaying = false; }
-		public void PlayOneShot(AudioClip clip, float volume = 1) { }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1) { }
 	}
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60, farClipPlane = 1000, nearClipPlane = 0.3f, orthographicSize = 5;
-		public bool orthographic, useOcclusionCulling = true;
+		public float fieldOfView = 60, farClipPlane = 1000, orthographicSize = 5;
+		public bool useOcclusionCulling = true;
 		public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
 		public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); } }
 
@@ -154,7 +141,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Light : Behaviour { public float intensity = 1; public Color color = Color.white; }
+	public class Light : Behaviour { }
 
 	// Alive for its duration after it starts.
 	public class ParticleSystem : Component

@@ -19,17 +19,11 @@ namespace UnityEngine
 		public void Use() { type = EventType.Used; }
 	}
 
-	public class GUIStyleState { public Color textColor = Color.white; public Texture2D background; }
-
 	public class GUIStyle
 	{
 		public string name = string.Empty;
 		public int fontSize;
 		public TextAnchor alignment;
-		public bool wordWrap;
-		public GUIStyleState normal = new GUIStyleState();
-		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; alignment = other.alignment; name = other.name; }
 		public static GUIStyle none { get { return new GUIStyle(); } }
 	}
 
@@ -44,9 +38,7 @@ namespace UnityEngine
 	{
 		public string text = string.Empty;
 		public Texture image;
-		public GUIContent(string text) { this.text = text; }
 		public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
-		public GUIContent(Texture image) { this.image = image; }
 	}
 
 	public static class GUI
@@ -57,7 +49,7 @@ namespace UnityEngine
 		static Stack<KeyValuePair<Rect, Vector2>> clips = new Stack<KeyValuePair<Rect, Vector2>>();
 		static string nextName, focused;
 		public static bool enabled = true;
-		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+		public static Color color = Color.white;
 
 		public static GUISkin skin { get { return current; } set { current = value ?? defaultSkin; } }
 
@@ -166,6 +158,5 @@ namespace UnityEngine
 		public static void EndScrollView() { if(clips.Count > 0) clips.Pop(); }
 		public static void SetNextControlName(string name) { nextName = name; }
 		public static void FocusControl(string name) { focused = name; }
-		public static string GetNameOfFocusedControl() { return focused ?? string.Empty; }
 	}
 }

@@ -9,11 +9,8 @@ using System.Reflection;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum HideFlags { None }
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Method)] public class RPC : Attribute { }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 
 	public class Object
 	{
@@ -129,20 +126,10 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
 		public static GameObject Find(string name)
 		{
 			return EngineHost.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-		}
-		public static GameObject FindWithTag(string tag)
-		{
-			return EngineHost.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return EngineHost.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 		}
 	}
 
@@ -164,8 +151,6 @@ namespace UnityEngine
 		public Collider collider { get { return go.collider; } }
 		public Collider2D collider2D { get { return go.collider2D; } }
 		public Renderer renderer { get { return go.renderer; } }
-		public Camera camera { get { return go.camera; } }
-		public AudioSource audio { get { return go.audio; } }
 	}
 
 	public class Behaviour : Component
@@ -176,7 +161,6 @@ namespace UnityEngine
 			get { return on; }
 			set { if(on == value) return; on = value; if(go != null) EngineHost.Refresh(go); }
 		}
-		public bool isActiveAndEnabled { get { return on && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -184,7 +168,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool awoken, live, started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { EngineHost.coroutines.RemoveAll(c => c.owner == this); }
 		public void Invoke(string method, float time) { StartCoroutine(InvokeLater(method, time)); }
 		IEnumerator InvokeLater(string method, float time) { yield return new WaitForSeconds(time); EngineHost.Invoke(this, method, null); }
 		public static void print(object message) { Debug.Log(message); }
@@ -218,7 +201,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetParent(Transform p) { parent = p; }
 		public Transform root { get { return parentT == null ? this : parentT.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int i) { return children[i]; }
@@ -246,14 +228,10 @@ namespace UnityEngine
 			get { return parentT == null ? localRotation : parentT.rotation * localRotation; }
 			set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
 		}
-		public Vector3 eulerAngles { set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 		public void LookAt(Transform target) { LookAt(target.position); }
 		public void LookAt(Vector3 point) { rotation = Quaternion.LookRotation(point - position); }
-		public void Translate(Vector3 d) { position += rotation * d; }
 	}
 
 	public class YieldInstruction { }

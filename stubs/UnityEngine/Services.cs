@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get { return frameTime; } }
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
-		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0, value); } }
 
 		internal static void Advance()
@@ -47,7 +46,6 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; internal set; }
 		public static Touch[] touches { get; internal set; }
 		public static int touchCount { get { return touches.Length; } }
-		public static Touch GetTouch(int i) { return touches[i]; }
 
 		static Input() { touches = new Touch[0]; }
 
@@ -71,7 +69,6 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
 		public static bool GetKey(KeyCode k) { return held.Contains(k); }
-		public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
 		public static bool GetMouseButtonDown(int b) { return down.Contains((KeyCode)(1000 + b)); }
 		public static bool GetMouseButton(int b) { return held.Contains((KeyCode)(1000 + b)); }
 		public static bool GetMouseButtonUp(int b) { return up.Contains((KeyCode)(1000 + b)); }
@@ -108,7 +105,6 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; }
 		public static int targetFrameRate;
 		public static ThreadPriority backgroundLoadingPriority;
-		public static bool isEditor { get { return false; } }
 		public static string dataPath { get { return EngineHost.DataPath; } }
 		public static string persistentDataPath { get { return EngineHost.DataPath; } }
 
@@ -213,8 +209,6 @@ namespace UnityEngine
 		internal static void Reset() { values = null; }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value); }
@@ -226,7 +220,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine(message); }
 		public static void LogError(object message) { Console.WriteLine(message); }
 		public static void LogException(Exception e) { Console.WriteLine(e); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
@@ -241,7 +234,7 @@ namespace UnityEngine
 
 	public static class RenderSettings { public static Color ambientLight; }
 
-	public static class AudioListener { public static bool pause; public static float volume = 1; }
+	public static class AudioListener { public static bool pause; }
 
 	public static class Resources
 	{
@@ -270,13 +263,6 @@ namespace UnityEngine
 				if(c.bounds.IntersectRay(ray, out d) && d <= distance) hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance = float.PositiveInfinity, int layerMask = -1)
-		{
-			RaycastHit[] hits = RaycastAll(ray, distance, layerMask);
-			hit = hits.FirstOrDefault();
-			return hits.Length > 0;
 		}
 	}
 }

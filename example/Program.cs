@@ -67,7 +67,14 @@ public static class Program
 		string[] a = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		switch(p[0])
 		{
-			case "wait": EngineHost.Run(F(rest)); break;
+			case "wait":
+				// A moment of real time a frame, so that network replies can arrive as they would on a device.
+				for(float t = 0; t < F(rest) && !EngineHost.QuitRequested; t += 1f / 30f)
+				{
+					EngineHost.Step();
+					System.Threading.Thread.Sleep(1);
+				}
+				break;
 			case "show": break;
 			case "click": Click(rest); break;
 			case "type": EngineHost.Type(rest); EngineHost.Step(); break;

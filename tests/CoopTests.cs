@@ -258,6 +258,36 @@ public class CoopTests : IDisposable
 		other.Until("scene: menu");
 		UntilHas(" left the game");
 		Assert.Equal(PhotonNetwork.player.ID, LevelManager.me.master);
+		// back in the lobby an interstitial covers the menu: the queue is held, the connection kept
+		Harness.Run(30);
+		Harness.Key(KeyCode.Escape);
+		Harness.Click("LEAVE GAME");
+		Harness.Run(0.1f);
+		Program.Run("pause on");
+		Assert.False(PhotonNetwork.isMessageQueueRunning);
+		Assert.True(PhotonNetwork.connected);
+		Program.Run("pause off");
+		Assert.True(PhotonNetwork.isMessageQueueRunning);
+	}
+
+	[Fact]
+	public void ADeadPlayerIsRevivedAtTheNextBreak()
+	{
+		PlayTogether();
+		// the joiner has had the zombie's state, so the new master can clone it
+		Harness.Run(5);
+		LevelManager.me.fpsPlayer.ApplyDamage(1000);
+		UntilHas("YOU WILL BE REVIVED IF TEAM\nCAN MAKE IT TO NEXT WAVE");
+		for(int i = 0; LevelManager.me.levelState != LevelState.BetweenWaves; i++)
+		{
+			Assert.True(i < 30, "no break");
+			foreach(Match m in Regex.Matches(other.Do("objects"), "^(\\d+) \\S*Zombie\\S*\\(Clone\\)2", RegexOptions.Multiline))
+				other.Do("hit " + m.Groups[1].Value + " 1000 head");
+			other.Do("wait 5");
+			Harness.Run(0.5f);
+		}
+		Until(() => LevelManager.me.player.activeSelf);
+		Assert.Equal(Constants.ReviveHealth, LevelManager.me.fpsPlayer.hitPoints);
 	}
 
 	[Fact]

@@ -69,6 +69,7 @@ public static partial class Scenes
 		Points("Zombie Jump Points", new Vector3(0, 6, -30));
 		Barrier("Barrier East", new Vector3(10, 0, 0));
 		Barrier("Barrier West", new Vector3(-10, 0, 0));
+		Mesh("Building", new Vector3(0, 0, 40), new Vector3(20, 10, 10));
 
 		GameObject watchCam = new GameObject("Watch Camera");
 		watchCam.AddComponent<Camera>();
@@ -141,8 +142,8 @@ public static partial class Scenes
 		BarrierManager barrier = go.AddComponent<BarrierManager>();
 		go.AddComponent<AudioSource>();
 		barrier.maxHealth = 100f;
-		barrier.boards = Child("Boards", go, Vector3.zero);
-		barrier.boards.AddComponent<BoxCollider>().size = new Vector3(1, 3, 6);
+		barrier.boards = Mesh("Boards", position, new Vector3(1, 3, 6));
+		barrier.boards.transform.parent = go.transform;
 		barrier.soundFX = new[] { Clip("barrierDrop"), Clip("barrierHit"), Clip("barrierRestore") };
 		Area(name + " Break Area", Strings.TagBreakTrigger, TriggerType.Break, barrier, position + new Vector3(Mathf.Sign(position.x) * 2, 0, 0));
 		Area(name + " Repair Area", Strings.TagRepairTrigger, TriggerType.Repair, barrier, position - new Vector3(Mathf.Sign(position.x) * 2, 0, 0));

@@ -232,8 +232,11 @@ public class CoopTests : IDisposable
 	{
 		PlayTogether();
 		Assert.Equal(PhotonNetwork.player.ID, LevelManager.me.master);
+		// the joiner is in step with the master's wave
+		other.Until("text: Wave 1");
 		string zombie = OtherZombie(1);
 		other.Do("hit " + zombie + " 1000 head");
+		Until(() => GameObject.Find("Blood(Clone)") != null);
 		Until(() => LevelManager.me.totalKilledZombies == 1);
 		other.Until("1/1");
 		// the other's soldier moves here

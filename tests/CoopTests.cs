@@ -265,12 +265,10 @@ public class CoopTests : IDisposable
 		Harness.Run(30);
 		Harness.Key(KeyCode.Escape);
 		Harness.Click("LEAVE GAME");
-		Harness.Run(0.1f);
-		Program.Run("pause on");
-		Assert.False(PhotonNetwork.isMessageQueueRunning);
+		Until(() => !PhotonNetwork.isMessageQueueRunning);
+		Until(() => PhotonNetwork.isMessageQueueRunning);
 		Assert.True(PhotonNetwork.connected);
-		Program.Run("pause off");
-		Assert.True(PhotonNetwork.isMessageQueueRunning);
+		UntilHas("RANDOM JOIN");
 	}
 
 	[Fact]
@@ -300,17 +298,14 @@ public class CoopTests : IDisposable
 		Harness.Run(30);
 		LevelManager.me.fpsPlayer.ApplyDamage(1000);
 		UntilHas("YOU WILL BE REVIVED IF TEAM\nCAN MAKE IT TO NEXT WAVE");
+		// an interstitial covers the game: the queue is held until it closes
+		Until(() => !PhotonNetwork.isMessageQueueRunning);
+		other.Do("hit " + OtherZombie(2) + " 1000 head");
+		Assert.Equal(0, LevelManager.me.totalKilledZombies);
+		Until(() => LevelManager.me.totalKilledZombies == 1);
 		Assert.Equal(OtherId(), LevelManager.me.master);
 		// the new master cloned the zombies
 		Until(() => Zombies().Length > 0 && Zombies().All(z => z.photonView.ownerId == OtherId()));
-		// an interstitial covers the game: the queue is held until it returns
-		Program.Run("pause on");
-		Assert.False(PhotonNetwork.isMessageQueueRunning);
-		other.Do("hit " + OtherZombie(2) + " 1000 head");
-		Harness.Run(0.5f);
-		Assert.Equal(0, LevelManager.me.totalKilledZombies);
-		Program.Run("pause off");
-		Until(() => LevelManager.me.totalKilledZombies == 1);
 		Harness.Click("WATCH & FREE REVIVE");
 		Until(() => LevelManager.me.levelState == LevelState.PlayingWave);
 		Assert.True(LevelManager.me.player.activeSelf);

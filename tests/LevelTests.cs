@@ -204,6 +204,9 @@ public class LevelTests
 		LevelManager lm = Level();
 		Harness.Run(8.1f);
 		Utility.AdcolonyConfigure();
+		// an interstitial shown and closed before does not hold the revive back
+		Utility.RequestAdmobInterstitial();
+		Harness.Run(3f);
 		lm.fpsPlayer.ApplyDamage(100f);
 		Harness.Run(0.1f);
 		Harness.Click("WATCH & FREE REVIVE");

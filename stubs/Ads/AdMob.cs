@@ -14,6 +14,7 @@ public static class AdMob
 	public static string banner;
 
 	static bool loading, ready;
+	static float shownUntil;
 
 	public static void createBanner(string phoneAdUnitId, string tabletAdUnitId, AdMobBanner type, AdMobLocation location)
 	{
@@ -52,5 +53,17 @@ public static class AdMob
 		if(!ready) return;
 		ready = false;
 		Debug.Log("AdMob: interstitial shown");
+		// As on a device, the ad sends the app to the background for the two seconds it is shown.
+		shownUntil = Time.realtimeSinceStartup + 2f;
+		EngineHost.Broadcast("OnApplicationPause", true);
+		EngineHost.OnFrame -= Close;
+		EngineHost.OnFrame += Close;
+	}
+
+	static void Close()
+	{
+		if(Time.realtimeSinceStartup < shownUntil) return;
+		EngineHost.OnFrame -= Close;
+		EngineHost.Broadcast("OnApplicationPause", false);
 	}
 }

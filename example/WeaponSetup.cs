@@ -33,19 +33,10 @@ partial class Scenes
 
 		shop.primaryWeaponTextures = table.PrimaryWeapons.ConvertAll(w => Tex(w.Name)).ToArray();
 		shop.secondaryWeaponTextures = table.SecondaryWeapons.ConvertAll(w => Tex(w.Name)).ToArray();
-		if(shop.progressBar == null)
-		{
-			shop.progressBar = Tex("ProgressBar");
-			shop.progressBarPossible = Tex("ProgressBarPossible");
-			shop.progressBarBg = Tex("ProgressBarBg");
-		}
-		if(shop.buyAmmoSoundFX == null)
-		{
-			shop.buyAmmoSoundFX = Clip("BuyAmmo");
-		}
-		if(shop.skin == null)
-		{
-			shop.skin = Skin();
-		}
+		shop.progressBar = Tex("ProgressBar");
+		shop.progressBarPossible = Tex("ProgressBarPossible");
+		shop.progressBarBg = Tex("ProgressBarBg");
+		shop.buyAmmoSoundFX = Clip("BuyAmmo");
+		shop.skin = Skin();
 	}
 }

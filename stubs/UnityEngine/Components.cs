@@ -157,12 +157,10 @@ namespace UnityEngine
 		public string text = string.Empty;
 		public Vector2 pixelOffset;
 		public int fontSize;
-		public Color color = Color.white;
 	}
 
 	public class TextMesh : Component
 	{
 		public string text = string.Empty;
-		public Color color = Color.white;
 	}
 }

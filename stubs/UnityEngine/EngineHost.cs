@@ -427,7 +427,7 @@ namespace UnityEngine
 			while(pendingEvents.Count > 0) events.Add(pendingEvents.Dequeue());
 			if(pendingClick != null) events.Add(new Event { type = EventType.MouseDown, mousePosition = pendingClick.Value });
 			pendingClick = null;
-			if(pendingText != null) events.Add(new Event { type = EventType.KeyDown, character = '\0' });
+			if(pendingText != null) events.Add(new Event { type = EventType.KeyDown });
 			events.Add(new Event { type = EventType.Repaint });
 			foreach(Event e in events)
 			{

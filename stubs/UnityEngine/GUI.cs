@@ -13,7 +13,6 @@ namespace UnityEngine
 	{
 		public EventType type;
 		public KeyCode keyCode;
-		public char character;
 		public Vector2 mousePosition;
 		public static Event current { get; internal set; }
 		public void Use() { type = EventType.Used; }
@@ -91,9 +90,7 @@ namespace UnityEngine
 
 		public static void Label(Rect r, string text, GUIStyle style = null) { Control("Label", r, text, null); }
 		public static void Label(Rect r, Texture image, GUIStyle style = null) { Control("Label", r, null, image); }
-		public static void Label(Rect r, GUIContent content, GUIStyle style = null) { Control("Label", r, Text(content), content.image); }
 		public static void Box(Rect r, string text, GUIStyle style = null) { Control("Box", r, text, null); }
-		public static void Box(Rect r, GUIContent content, GUIStyle style = null) { Control("Box", r, Text(content), content.image); }
 		public static void DrawTexture(Rect r, Texture image) { Control("Texture", r, null, image); }
 		public static bool Button(Rect r, string text, GUIStyle style = null) { return Control("Button", r, text, null); }
 		public static bool Button(Rect r, Texture image, GUIStyle style = null) { return Control("Button", r, null, image); }

@@ -22,15 +22,16 @@ public class VisibilityCheck : MonoBehaviour {
 		void Update(){
 				if (myCamera != null) {
 						float fov = myCamera.fieldOfView;
+						float horizontalFov = 2f * Mathf.Atan(Mathf.Tan(fov * Mathf.Deg2Rad / 2f) * myCamera.aspect) * Mathf.Rad2Deg;
 						float far = myCamera.farClipPlane;
 						Transform myTransform = transform;
 						RaycastHit[] hits;
-						// Rays are spaced every 2 degrees on both axes, and both loops span the
-						// vertical field of view.
-						for(float vertical = -fov/2f; vertical < fov/2f; vertical+=2) {
+						// Rays are spaced every 2 degrees on both axes, in the camera's own axes: the yaw
+						// spans the horizontal field of view, the pitch the vertical one.
+						for(float vertical = -horizontalFov/2f; vertical < horizontalFov/2f; vertical+=2) {
 								for(float horizontal = -fov /2f; horizontal < fov/2f; horizontal+=2) {
 										Quaternion rotation = Quaternion.Euler(horizontal, vertical, 0);
-										Ray ray = new Ray(myTransform.position, (rotation * myTransform.forward).normalized);
+										Ray ray = new Ray(myTransform.position, (myTransform.rotation * rotation * Vector3.forward).normalized);
 										hits = Physics.RaycastAll(ray, far);
 										if(hits.Length> 0){
 												Vector3 farPoint = Vector3.zero;

@@ -61,10 +61,18 @@ public class ToolsTests
 	public void VisibilityCheckListsTheMeshObjectsNoRayHit()
 	{
 		Harness.Start("visibility");
-		Harness.Key(KeyCode.F2);
-		string ids = File.ReadAllText(Path.Combine(EngineHost.DataPath, "ObjectsToDelete.txt"));
 		string expected = string.Join(",", new[] { "Hidden Box", "Side Box" }.Select(n => GameObject.Find(n).GetInstanceID()).OrderBy(i => i));
-		Assert.Equal(expected, string.Join(",", ids.Split(',').Select(int.Parse).OrderBy(i => i)));
+		System.Func<string> listed = () =>
+		{
+			Harness.Key(KeyCode.F2);
+			string ids = File.ReadAllText(Path.Combine(EngineHost.DataPath, "ObjectsToDelete.txt"));
+			return string.Join(",", ids.Split(',').Select(int.Parse).OrderBy(i => i));
+		};
+		Assert.Equal(expected, listed());
+		// turned to +x, the sweep spans the horizontal view and pitches in the camera's axes
+		Camera.main.transform.rotation = Quaternion.Euler(0, 90, 0);
+		Scenes.Mesh("Edge Box", new Vector3(7, 2.1f, -6), Vector3.one);
+		Assert.Equal(expected, listed());
 	}
 
 	[Fact]

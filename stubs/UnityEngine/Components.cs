@@ -130,6 +130,7 @@ namespace UnityEngine
 	{
 		public float fieldOfView = 60, farClipPlane = 1000, orthographicSize = 5;
 		public bool useOcclusionCulling = true;
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
 		public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); } }
 

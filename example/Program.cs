@@ -124,9 +124,13 @@ public static class Program
 		return c;
 	}
 
+	// "#N F" clicks control N at the fraction F of its width (a slider's value), else a control's centre.
 	public static void Click(string text)
 	{
-		EngineHost.Click(Find(text).Rect.center);
+		string[] at = text.StartsWith("#") ? text.Split(' ') : new[] { text };
+		Rect r = Find(at[0]).Rect;
+		float f = at.Length > 1 ? Mathf.Clamp(F(at[1]), 0f, 0.999f) : 0.5f;
+		EngineHost.Click(new Vector2(r.x + r.width * f, r.center.y));
 		EngineHost.Step();
 	}
 

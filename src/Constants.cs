@@ -26,9 +26,9 @@ public class Constants {
 		public const int NotificationDelayThreeDays = 3 * NotificationDelayOneDay;
 		public const int NotificationDelayOneWeek = 7 * NotificationDelayOneDay;
 		/// <summary>
-		/// This is 15 days, or 1,296,000 seconds.
+		/// This is 14 days, or 1,209,600 seconds.
 		/// </summary>
-		public const int NotificationDelayTwoWeeks = 15 * NotificationDelayOneDay;
+		public const int NotificationDelayTwoWeeks = 14 * NotificationDelayOneDay;
 		public const int NotificationDelayOneMonth = 30 * NotificationDelayOneDay;
 
 		public const int NotificationOneDayReward = 300;

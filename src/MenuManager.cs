@@ -349,23 +349,26 @@ public class MenuManager : MonoBehaviour
 				
 				case MenuState.Options:
 				
+					PlayerPrefs.SetInt("IsSoundOn", isSoundOn ? 1 : 0);
+					PlayerPrefs.SetInt("IsMusicOn", isMusicOn ? 1 : 0);
+					
+					PlayerPrefs.SetFloat("Sensitivity", sensitivity);
+					
 					menuState = MenuState.Menu;
 					
 					break;
 				
 				case MenuState.Shop:
 				
-					Utility.ShowAdmobBanner();
-					
-					// Escape on a purchase result closes the shop; otherwise it only clears the
-					// purchase state.
+					// Escape on a purchase result clears it, as its OK does; otherwise it leaves the
+					// screen, as its BACK does.
 					if (menuShopManager.purchaseState == PurchaseState.Outcome)
 					{
-						menuShopManager.ActivateShop(false);
+						menuShopManager.purchaseState = PurchaseState.None;
 					}
 					else
 					{
-						menuShopManager.purchaseState = PurchaseState.None;
+						menuShopManager.ActivateShop(false);
 					}
 					
 					break;
@@ -374,17 +377,18 @@ public class MenuManager : MonoBehaviour
 				
 					if (menuShopManager.purchaseState == PurchaseState.Outcome)
 					{
-						menuShopManager.ActivateShop(true);
+						menuShopManager.purchaseState = PurchaseState.None;
 					}
 					else
 					{
-						menuShopManager.purchaseState = PurchaseState.None;
+						menuShopManager.ActivateShop(true);
 					}
 					
 					break;
 				
 				case MenuState.JoystickSetup:
 				
+					joystickSetupState = JoystickSetupState.Fire;
 					menuState = MenuState.Options;
 				
 					break;
@@ -1165,12 +1169,11 @@ public class MenuManager : MonoBehaviour
 	
 	private int GetPressedButton()
 	{
-		// Polls mouse buttons 0 to 19 and returns the lowest one pressed this frame, or -1 for
-		// none. GetMouseButtonDown is true for a single frame, so one press assigns only one
-		// binding.
+		// Polls joystick buttons 0 to 19 and returns the lowest one pressed this frame, or -1 for
+		// none. GetKeyDown is true for a single frame, so one press assigns only one binding.
 		for (int i = 0; i < 20; i++)
 		{
-			if (Input.GetMouseButtonDown(i)) return i; 
+			if (Input.GetKeyDown(KeyCode.JoystickButton0 + i)) return i; 
 		}
 		
 		

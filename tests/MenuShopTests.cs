@@ -37,7 +37,7 @@ public class MenuShopTests
 	}
 
 	[Fact]
-	public void BuyScreenShowsTheUnpaidOutcomeAndEscapeGoesBack()
+	public void BuyScreenShowsTheUnpaidOutcomeAndEscapeGoesBackAsOKAndBACKDo()
 	{
 		Harness.Start("menu");
 		Harness.Click("shop");
@@ -48,16 +48,17 @@ public class MenuShopTests
 		Assert.Equal(PurchaseState.Outcome, Shop().purchaseState);
 		Assert.Equal(Constants.StartingCoins, Coins());
 		Harness.Key(KeyCode.Escape);
-		Assert.Equal(MenuState.Shop, MenuManager.me.menuState);
-		Harness.Click("BUY COINS");
+		Assert.Equal(MenuState.Buy, MenuManager.me.menuState);
+		Assert.True(Harness.Has("REMOVE ADS"));
 		Harness.Click("REMOVE ADS");
 		Harness.Click("OK");
 		Assert.True(Harness.Has("REMOVE ADS"));
 		Harness.Key(KeyCode.Escape);
-		Assert.Equal(MenuState.Buy, MenuManager.me.menuState);
-		Harness.Click("BACK");
-		Harness.Click("BACK");
+		Assert.Equal(MenuState.Shop, MenuManager.me.menuState);
+		Assert.Null(AdMob.banner);
+		Harness.Key(KeyCode.Escape);
 		Assert.True(Harness.Has("SINGLE PLAY"));
+		Assert.NotNull(AdMob.banner);
 		Assert.Equal(0, PlayerPrefs.GetInt(Strings.PKeyRemoveAds));
 	}
 
@@ -85,7 +86,7 @@ public class MenuShopTests
 		int day = Constants.NotificationDelayOneDay;
 		int[,] cases = {
 			{day - 60, 0}, {day, Constants.NotificationOneDayReward}, {3 * day, Constants.NotificationThreeDaysReward},
-			{14 * day, Constants.NotificationOneWeekReward}, {15 * day, Constants.NotificationTwoWeeksReward},
+			{13 * day, Constants.NotificationOneWeekReward}, {14 * day, Constants.NotificationTwoWeeksReward},
 			{400 * day, Constants.NotificationOneMonthReward}
 		};
 		string[] ids = null;
@@ -112,8 +113,7 @@ public class MenuShopTests
 		Harness.Click("BUY COINS");
 		Harness.Click("50000 COINS");
 		Assert.Equal(Constants.StartingCoins, Coins());
-		Harness.Key(KeyCode.Escape);
-		Harness.Click("BUY COINS");
+		Harness.Click("OK");
 		Store.PayNext("coins_50000");
 		Harness.Click("50000 COINS");
 		Assert.True(Harness.Has("PURCHASE COMPLETED"));

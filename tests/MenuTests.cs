@@ -70,16 +70,16 @@ public class MenuTests
 		Harness.Click(Harness.All("Toggle")[2]);
 		Harness.Click("JOYSTICK SETUP");
 		Assert.True(Harness.Has("Press a button for\n\nFIRE"));
-		for(int button = 3; button < 8; button++) Program.Run("mouse " + button);
+		for(int button = 3; button < 8; button++) Harness.Key(KeyCode.JoystickButton0 + button);
 		Assert.Equal(new[] { 3, 4, 5, 6, 7 }, new[] { "JKeyFire", "JKeyReload", "JKeySwitch", "JKeyRepair", "JKeyEscape" }.Select(k => PlayerPrefs.GetInt(k)));
 		Harness.Click("OK");
 		Assert.True(Harness.Has("JOYSTICK SETUP"));
 		Harness.Click("JOYSTICK SETUP");
-		Program.Run("mouse 9");
+		Harness.Key(KeyCode.JoystickButton19);
 		Harness.Click("Cancel");
 		Harness.Click("JOYSTICK SETUP");
 		Assert.True(Harness.Has("Press a button for\n\nFIRE"));
-		Assert.Equal(9, PlayerPrefs.GetInt("JKeyFire"));
+		Assert.Equal(19, PlayerPrefs.GetInt("JKeyFire"));
 	}
 
 	[Fact]
@@ -98,17 +98,25 @@ public class MenuTests
 	public void EscapeGoesBackOnEachScreenAndQuitsFromTheMainMenu()
 	{
 		Harness.Start("menu");
-		foreach(string screen in new[] { "SINGLE PLAY", "options" })
-		{
-			Harness.Click(screen);
-			Harness.Key(KeyCode.Escape);
-			Assert.True(Harness.Has("SINGLE PLAY"));
-		}
+		Harness.Click("SINGLE PLAY");
+		Harness.Key(KeyCode.Escape);
+		Assert.True(Harness.Has("SINGLE PLAY"));
+		// Escape on Options saves what BACK saves
+		Harness.Click("options");
+		Program.Run("click #" + (EngineHost.Controls.IndexOf(Harness.All("Slider")[0]) + 1) + " 0");
+		Harness.Key(KeyCode.Escape);
+		Assert.True(Harness.Has("SINGLE PLAY"));
+		Assert.Equal(0.1f, PlayerPrefs.GetFloat("Sensitivity"), 2);
+		// and Escape in the joystick setup rewinds it to Fire, as Cancel does
 		Harness.Click("options");
 		Harness.Click(Harness.All("Toggle")[2]);
 		Harness.Click("JOYSTICK SETUP");
+		Harness.Key(KeyCode.JoystickButton1);
 		Harness.Key(KeyCode.Escape);
 		Assert.True(Harness.Has("JOYSTICK SETUP"));
+		Harness.Click("JOYSTICK SETUP");
+		Assert.True(Harness.Has("Press a button for\n\nFIRE"));
+		Harness.Key(KeyCode.Escape);
 		Harness.Key(KeyCode.Escape);
 		Assert.False(EngineHost.QuitRequested);
 		Harness.Key(KeyCode.Escape);

@@ -438,7 +438,7 @@ public class LevelManager : MonoBehaviour {
 		targetNumberOfZombies = ZombieCount(currentWave);
 		// The kit carrier is drawn from the second half of the wave, with the int overload so the
 		// upper bound is exclusive. With a target of 29 it is a number from 14 to 28. It is
-		// compared against totalKilledZombies, which is never reset between waves.
+		// compared against this wave's kills, numberOfKilledZombies.
 		healthPackZombie = (int)UnityEngine.Random.Range((int)(targetNumberOfZombies * 0.5f), targetNumberOfZombies);
 		levelState = LevelState.PlayingWave;
 		SpawnZombie();
@@ -613,7 +613,7 @@ public class LevelManager : MonoBehaviour {
 		totalKilledZombies += 1;
 		numberOfKilledZombies += 1;
 		currentNumberOfZombies -= 1;
-		if(!firstAidKitDropped && totalKilledZombies == healthPackZombie){
+		if(!firstAidKitDropped && numberOfKilledZombies == healthPackZombie){
 			InstantiateFirstAidKit(position);
 		}
 		//NetworkSWAT
@@ -719,6 +719,7 @@ public class LevelManager : MonoBehaviour {
 	public void SetLevelInfo(LevelState state, int waveNumber, float timer = 0, int masterClient = -1){
 		levelState = state;
 		currentWave = waveNumber;
+		levelTimer = timer;
 		if(masterClient != -1)
 			master = masterClient;
 		PingManager.me.RecordPingData();
@@ -734,6 +735,8 @@ public class LevelManager : MonoBehaviour {
 				break;
 			}
 			case LevelState.PlayingWave:{
+				isRevived = false;
+				shopManager.isShopOn = false;
 				UpdateButtons();
 				waveGUIText.text = "Wave " + currentWave;
 				wave.SetActive(true);
@@ -741,7 +744,6 @@ public class LevelManager : MonoBehaviour {
 			}
 			case LevelState.End:{
 				TransferToShopAccount();
-				levelTimer = timer;
 				break;
 			}
 		}
@@ -914,6 +916,7 @@ public class LevelManager : MonoBehaviour {
 		firstAidKitDropped = levelData.FirstAidKitDropped;
 		isBossSpawned = levelData.IsBossSpawned;
 		levelInitialized = levelData.LevelInitialized;
+		UpdateButtons();
 	}
 	
 	private ExitGames.Client.Photon.Hashtable GetOrCreateCustomProps(){
@@ -984,8 +987,8 @@ public class LevelManager : MonoBehaviour {
 			UseInstantRevive();
 		}
 		
-		// isRevived allows one free ad revive per wave, since StartNewWave clears it. isAdShown
-		// blocks a double tap while the ad is starting.
+		// isRevived allows one free ad revive per wave, since StartNewWave (and SetLevelInfo on
+		// clients) clears it. isAdShown blocks a double tap while the ad is starting.
 		if(!isRevived && isAdColonyAdAvailable && !isAdShown && GUI.Button(new Rect(gridWidth * 10, gridHeight * 14, gridWidth * 20, gridHeight * 3), new GUIContent(" WATCH & FREE REVIVE", videoTex))){
 			if(Utility.IsAdColonyRewardAdAvailable()){
 				isAdShown = true; 
@@ -1006,6 +1009,7 @@ public class LevelManager : MonoBehaviour {
 	void UseInstantRevive(){
 		instantRevives -= 1;
 		PlayerPrefs.SetInt("InstaRevive", instantRevives);
+		levelState = LevelState.PlayingWave;
 		RevivePlayer(true);
 	}
 	

@@ -546,8 +546,7 @@ public class ShopManager : MonoBehaviour
 
 		EquipWeapon(shopIndex, isPrimary);
 
-		// Coins are saved only on weapon purchase; upgrades and ammo reduce coins without this
-		// write.
+		// Coins are saved on every purchase: weapons, upgrades and ammo.
 		PlayerPrefs.SetInt("Coins", LevelManager.me.coins);
 
 		if(isPrimary)
@@ -599,6 +598,7 @@ public class ShopManager : MonoBehaviour
 		{
 			// Price is cut to an int, so 12.9 coins are charged as 12.
 			LevelManager.me.coins -= (int)price;
+			PlayerPrefs.SetInt("Coins", LevelManager.me.coins);
 			LevelManager.me.playerWeapons.AddAmmo(shopWeapons[shopIndex].WeaponArrayIndex, (int)shopWeapons[shopIndex].ClipSize);
 
 			AudioSource.PlayClipAtPoint(buyAmmoSoundFX, Camera.main.transform.position, 1.0f);
@@ -608,6 +608,7 @@ public class ShopManager : MonoBehaviour
 	void UpgradeWeapon(int shopIndex, UpgradeType upgradeType, float price)
 	{
 		LevelManager.me.coins -= (int)price;
+		PlayerPrefs.SetInt("Coins", LevelManager.me.coins);
 		
 		// The attribute record is upgraded first and the resulting value pushed to the live weapon
 		// so both agree.

@@ -122,17 +122,18 @@ public class CoopTests : IDisposable
 		UntilHas("continue");
 	}
 
-	// One player creates a room on level 2 (its lobby row, the third); the other joins it.
-	void PlayTogether(bool create = true)
+	// One player creates a room on level 2 (its lobby row, the third); the other joins it, this one during wave 1.
+	void PlayTogether(bool create = true, int instantRevives = 0)
 	{
 		other = new Other();
 		other.Lobby();
 		if(!create)
 		{
 			other.Click("Join", 3);
-			other.Until("scene: level2");
+			other.Until("text: Wave 1");
 		}
 		Lobby();
+		PlayerPrefs.SetInt("InstaRevive", instantRevives);
 		Harness.Click("continue");
 		Harness.Click(Harness.All("Button").Where(b => b.Text == "Join").ElementAt(create ? 2 : 0));
 		Until(() => Application.loadedLevelName == "level2");
@@ -156,6 +157,19 @@ public class CoopTests : IDisposable
 	}
 
 	static int OtherId() { return PhotonNetwork.playerList.First(p => !p.isLocal).ID; }
+
+	// The other player, the master, kills its zombies until the break.
+	void PlayOutTheWave()
+	{
+		for(int i = 0; LevelManager.me.levelState != LevelState.BetweenWaves; i++)
+		{
+			Assert.True(i < 30, "no break");
+			foreach(Match m in Regex.Matches(other.Do("objects"), "^(\\d+) \\S*Zombie\\S*\\(Clone\\)" + OtherId(), RegexOptions.Multiline))
+				other.Do("hit " + m.Groups[1].Value + " 1000 head");
+			other.Do("wait 5");
+			Harness.Run(0.5f);
+		}
+	}
 
 	[Fact]
 	public void CoopPlayWithoutServerShowsConnectionFailed()
@@ -279,22 +293,15 @@ public class CoopTests : IDisposable
 		Harness.Run(5);
 		LevelManager.me.fpsPlayer.ApplyDamage(1000);
 		UntilHas("YOU WILL BE REVIVED IF TEAM\nCAN MAKE IT TO NEXT WAVE");
-		for(int i = 0; LevelManager.me.levelState != LevelState.BetweenWaves; i++)
-		{
-			Assert.True(i < 30, "no break");
-			foreach(Match m in Regex.Matches(other.Do("objects"), "^(\\d+) \\S*Zombie\\S*\\(Clone\\)2", RegexOptions.Multiline))
-				other.Do("hit " + m.Groups[1].Value + " 1000 head");
-			other.Do("wait 5");
-			Harness.Run(0.5f);
-		}
+		PlayOutTheWave();
 		Until(() => LevelManager.me.player.activeSelf);
 		Assert.Equal(Constants.ReviveHealth, LevelManager.me.fpsPlayer.hitPoints);
 	}
 
 	[Fact]
-	public void ADeadMasterHandsOverWatchesAndIsRevivedByAd()
+	public void ADeadMasterHandsOverWatchesAndIsRevivedByAdThenByAPack()
 	{
-		PlayTogether();
+		PlayTogether(true, 1);
 		Harness.Run(30);
 		LevelManager.me.fpsPlayer.ApplyDamage(1000);
 		UntilHas("YOU WILL BE REVIVED IF TEAM\nCAN MAKE IT TO NEXT WAVE");
@@ -309,13 +316,48 @@ public class CoopTests : IDisposable
 		Harness.Click("WATCH & FREE REVIVE");
 		Until(() => LevelManager.me.levelState == LevelState.PlayingWave);
 		Assert.True(LevelManager.me.player.activeSelf);
+		// dead again in the same wave: no second free revive, but a pack brings the player back
+		LevelManager.me.fpsPlayer.ApplyDamage(1000);
+		UntilHas("INSTANT REVIVE x 1");
+		Assert.False(Harness.Has(" WATCH & FREE REVIVE"));
+		Harness.Click("INSTANT REVIVE x 1");
+		Assert.Equal(LevelState.PlayingWave, LevelManager.me.levelState);
+		Assert.True(LevelManager.me.fireButton.enable);
+		Assert.Equal(0, PlayerPrefs.GetInt("InstaRevive"));
+		// the video covered the game as an interstitial does, so a connection lost after it is noticed
+		PhotonNetwork.Disconnect();
+		UntilHas("DISCONNECTED FROM ROOM\nRETURNING TO MENU...");
 	}
 
 	[Fact]
 	public void WhenTheMasterLeavesTheOtherRunsTheWavesAndABackgroundDropReturnsToMenu()
 	{
 		PlayTogether(false);
-		Assert.Equal(OtherId(), LevelManager.me.master);
+		LevelManager lm = LevelManager.me;
+		Assert.Equal(OtherId(), lm.master);
+		// joined during the wave: the wave's buttons
+		Until(() => lm.levelState == LevelState.PlayingWave);
+		Assert.True(lm.fireButton.enable);
+		Assert.False(lm.shopButton.enable);
+		float joined = lm.levelTimer;
+		lm.fpsPlayer.ApplyDamage(1000);
+		UntilHas(" WATCH & FREE REVIVE");
+		Harness.Click("WATCH & FREE REVIVE");
+		Until(() => lm.levelState == LevelState.PlayingWave);
+		// the break brings the master's timer; this player shops until the master starts wave 2
+		PlayOutTheWave();
+		Assert.True(lm.levelTimer >= joined + 5);
+		Program.Press("shop");
+		Assert.True(lm.shopManager.isShopOn);
+		other.Do("wait 31");
+		Until(() => lm.levelState == LevelState.PlayingWave);
+		Assert.False(lm.shopManager.isShopOn);
+		Assert.True(lm.fireButton.enable);
+		// a new wave, a new free revive
+		lm.fpsPlayer.ApplyDamage(1000);
+		UntilHas(" WATCH & FREE REVIVE");
+		Harness.Click("WATCH & FREE REVIVE");
+		Until(() => lm.levelState == LevelState.PlayingWave);
 		other.Do("key Escape");
 		other.Click("LEAVE GAME");
 		UntilHas(" left the game");

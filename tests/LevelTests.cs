@@ -92,6 +92,21 @@ public class LevelTests
 		Harness.Run(3.1f);
 		Assert.Equal(2, lm.currentWave);
 		Assert.Equal(LevelState.PlayingWave, lm.levelState);
+		// each later wave drops its own kit, counted in that wave's kills
+		KillWave(lm);
+		Wave(lm, 3);
+		KillWave(lm);
+		Assert.Equal(3, Object.FindObjectsOfType<GameObject>().Count(g => g.name == "FirstAidKit(Clone)"));
+	}
+
+	static void KillWave(LevelManager lm)
+	{
+		while(lm.levelState == LevelState.PlayingWave)
+		{
+			KillAll();
+			lm.zombieSpawnTimer = 10f;
+			EngineHost.Step();
+		}
 	}
 
 	[Fact]
@@ -210,7 +225,8 @@ public class LevelTests
 		lm.fpsPlayer.ApplyDamage(100f);
 		Harness.Run(0.1f);
 		Harness.Click("WATCH & FREE REVIVE");
-		Harness.Run(0.1f);
+		// the video covers the game for two seconds
+		Harness.Run(2.1f);
 		Assert.Equal(LevelState.PlayingWave, lm.levelState);
 		Assert.Equal(Constants.ReviveHealth, lm.fpsPlayer.hitPoints);
 		Assert.False(LevelLoadFade.me.enabled);

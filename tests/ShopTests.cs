@@ -103,6 +103,7 @@ public class ShopTests
 		Click("(+) ©250", 3);
 		Assert.False(Control("Full").Enabled);
 		Assert.Equal(4250, lm.coins);
+		Assert.Equal(4250, PlayerPrefs.GetInt(Strings.PKeyCoins));
 		Assert.Equal(45f, Weapon(8).damage);
 		Click("(+) ©200");
 		Click("(+) ©150");
@@ -121,6 +122,7 @@ public class ShopTests
 		Click("Buy Ammo: ©60", 6);
 		Assert.Equal(300, InHand().ammo);
 		Assert.Equal(5000 - 7 * 60, lm.coins);
+		Assert.Equal(lm.coins, PlayerPrefs.GetInt(Strings.PKeyCoins));
 		Assert.False(Control("Ammo Full").Enabled);
 	}
 

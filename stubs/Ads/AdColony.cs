@@ -26,7 +26,7 @@ public static class AdColony
 	{
 		if(!IsVideoAvailable(zoneId)) return false;
 		Debug.Log("AdColony: video " + zoneId);
-		if(OnVideoFinished != null) OnVideoFinished(true);
+		AdMob.Cover(() => { if(OnVideoFinished != null) OnVideoFinished(true); });
 		return true;
 	}
 
@@ -34,7 +34,7 @@ public static class AdColony
 	{
 		if(!IsVideoAvailable(zoneId)) return false;
 		Debug.Log("AdColony: rewarded video " + zoneId);
-		if(OnV4VCResult != null) OnV4VCResult(true, zoneId, Constants.AdReward);
+		AdMob.Cover(() => { if(OnV4VCResult != null) OnV4VCResult(true, zoneId, Constants.AdReward); });
 		return true;
 	}
 }

@@ -15,6 +15,7 @@ public static class AdMob
 
 	static bool loading, ready;
 	static float shownUntil;
+	static Action closed;
 
 	public static void createBanner(string phoneAdUnitId, string tabletAdUnitId, AdMobBanner type, AdMobLocation location)
 	{
@@ -53,8 +54,15 @@ public static class AdMob
 		if(!ready) return;
 		ready = false;
 		Debug.Log("AdMob: interstitial shown");
-		// As on a device, the ad sends the app to the background for the two seconds it is shown.
+		Cover(null);
+	}
+
+	// As on a device, an ad (this interstitial or an AdColony video) sends the app to the background for the
+	// two seconds it is shown; when it closes the app comes back, then onClosed runs.
+	internal static void Cover(Action onClosed)
+	{
 		shownUntil = Time.realtimeSinceStartup + 2f;
+		closed = onClosed;
 		EngineHost.Broadcast("OnApplicationPause", true);
 		EngineHost.OnFrame -= Close;
 		EngineHost.OnFrame += Close;
@@ -65,5 +73,6 @@ public static class AdMob
 		if(Time.realtimeSinceStartup < shownUntil) return;
 		EngineHost.OnFrame -= Close;
 		EngineHost.Broadcast("OnApplicationPause", false);
+		if(closed != null) closed();
 	}
 }

@@ -858,10 +858,10 @@ public class LevelManager : MonoBehaviour {
 		isAdColonyAdAvailable = Utility.IsAdColonyRewardAdAvailable();
 		
 		watchCam.SetActive(true);
-		// Position and rotation each draw a random index separately, so they may come from
-		// different watch points.
-		watchCam.transform.position = watchPositions[(int)UnityEngine.Random.Range(0, watchPositions.Count)].position;
-		watchCam.transform.rotation = watchPositions[(int)UnityEngine.Random.Range(0, watchPositions.Count)].rotation;
+		// Position and rotation come from the same randomly drawn watch point.
+		Transform watchPosition = watchPositions[(int)UnityEngine.Random.Range(0, watchPositions.Count)];
+		watchCam.transform.position = watchPosition.position;
+		watchCam.transform.rotation = watchPosition.rotation;
 		UpdateButtons();
 		player.SetActive(false);
 		RequestFullscreenAd();
@@ -1261,13 +1261,14 @@ public class LevelManager : MonoBehaviour {
 	void Disconnect(){
 		// Disconnect callbacks fired while an ad is showing are ignored.
 		if(!isAdShown){
+			levelState = LevelState.Disconnect;
 			UpdateButtons();
 			if(player != null)
 				player.SetActive(false);
 			watchCam.SetActive(true);
-			watchCam.transform.position = watchPositions[(int)UnityEngine.Random.Range(0, watchPositions.Count)].position;
-			watchCam.transform.rotation = watchPositions[(int)UnityEngine.Random.Range(0, watchPositions.Count)].rotation;
-			levelState = LevelState.Disconnect;
+			Transform watchPosition = watchPositions[(int)UnityEngine.Random.Range(0, watchPositions.Count)];
+			watchCam.transform.position = watchPosition.position;
+			watchCam.transform.rotation = watchPosition.rotation;
 			disconnectTimer = 0.0f;
 		}
 	}

@@ -292,8 +292,13 @@ public class MenuManager : MonoBehaviour
 		Utility.AdcolonyConfigure();
 		Utility.ShowAdmobBanner();
 		
-		// The interstitial is shown only if one has already loaded.
-		if (Utility.IsAdmobInterstitialReady()) Utility.ShowAdmobInterstitial();
+		// The interstitial is shown only if one has already loaded. isAdShown is set first, as in
+		// AdMob_interstitialReceivedAdEvent, so the pause it causes keeps the Photon connection.
+		if (Utility.IsAdmobInterstitialReady())
+		{
+			isAdShown = true;
+			Utility.ShowAdmobInterstitial();
+		}
 	}
 	
 	void OnEnable()
@@ -916,7 +921,7 @@ public class MenuManager : MonoBehaviour
 			
 			GUI.EndScrollView();
 			
-			filterScroll = GUI.BeginScrollView(new Rect(gridWidth * 31.0f, 4.5f * gridHeight, gridWidth * 8.0f, gridHeight * 12.0f + (menuShopManager.removeAds ? 2 : 0)),  filterScroll, new Rect(gridWidth * 31.0f, 4.5f * gridHeight, gridWidth * 7.0f, gridHeight * 28.0f), GUIStyle.none, GUIStyle.none);
+			filterScroll = GUI.BeginScrollView(new Rect(gridWidth * 31.0f, 4.5f * gridHeight, gridWidth * 8.0f, gridHeight * (12.0f + (menuShopManager.removeAds ? 2 : 0))),  filterScroll, new Rect(gridWidth * 31.0f, 4.5f * gridHeight, gridWidth * 7.0f, gridHeight * 28.0f), GUIStyle.none, GUIStyle.none);
 			
 			GUI.skin.button.fontSize = largeFontSize;
 			

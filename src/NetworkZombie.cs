@@ -170,6 +170,11 @@ public class NetworkZombie : Photon.MonoBehaviour {
 	
 	void Update()
 	{
+		// A ragdolled zombie on a client keeps only this script and its PhotonView until the
+		// network destroy arrives.
+		if(animator == null)
+			return;
+		
 		if(!LevelManager.me.isSinglePlayer && !photonView.isMine)
 		{
 			t.position = Vector3.Lerp(t.position, correctPlayerPos, Time.deltaTime * 10);
@@ -211,7 +216,7 @@ public class NetworkZombie : Photon.MonoBehaviour {
 				break;
 			case ZombieSoundFX.Headshot:
 				AudioSource.PlayClipAtPoint(headshotClips[Random.Range(0, headshotClips.Length)], transform.position + Vector3.up * 2);
-				break;
+				return;
 			case ZombieSoundFX.SingleScream:
 				audioClip = screamingClips[3];
 				break;

@@ -261,7 +261,7 @@ public class ShopManager : MonoBehaviour
 					buySlotPrev = buySlot;
 
 					GUI.Box(currentlyEquippedBox, "CURRENTLY EQUIPPED");
-					GUI.Label(equippedWeaponLabel, shopTextures[shopEquippedIndex]);
+					GUI.Label(equippedWeaponLabel, shopTextures[shopWeapons[shopEquippedIndex].Texture]);
 
 					GUI.skin.label.alignment = TextAnchor.UpperRight;
 					GUI.Label(currentAmmoLabel, LevelManager.me.playerWeapons.CurrentWeaponBehaviorComponent.bulletsLeft + "/" + LevelManager.me.playerWeapons.CurrentWeaponBehaviorComponent.ammo);

@@ -33,6 +33,8 @@ public class VisibilityCheck : MonoBehaviour {
 										Quaternion rotation = Quaternion.Euler(horizontal, vertical, 0);
 										Ray ray = new Ray(myTransform.position, (myTransform.rotation * rotation * Vector3.forward).normalized);
 										hits = Physics.RaycastAll(ray, far);
+										// RaycastAll returns the hits in no set order, so they are taken nearest first.
+										Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 										if(hits.Length> 0){
 												Vector3 farPoint = Vector3.zero;
 												foreach(RaycastHit hit in hits){
@@ -40,6 +42,9 @@ public class VisibilityCheck : MonoBehaviour {
 																bool isTransparent = false;
 																Material[] mats = hit.transform.renderer.sharedMaterials;
 																for(int i = 0; i < mats.Length; i++){
+																		if(mats[i] == null){
+																				continue;
+																		}
 																		string shaderName = mats[i].shader.name;
 																		// A transparent or particle material lets the ray
 																		// continue to the objects behind it.
@@ -55,7 +60,8 @@ public class VisibilityCheck : MonoBehaviour {
 																if(!visibleObjects.Contains(id)){
 																		visibleObjects.Add(id);
 																		for(int i = 0; i < hit.transform.renderer.materials.Length; i++){
-																				hit.transform.renderer.materials[i].mainTexture = null;
+																				if(hit.transform.renderer.materials[i] != null)
+																						hit.transform.renderer.materials[i].mainTexture = null;
 																		}
 																}
 																farPoint = hit.point;

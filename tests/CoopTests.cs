@@ -172,7 +172,7 @@ public class CoopTests : IDisposable
 	}
 
 	[Fact]
-	public void CoopPlayWithoutServerShowsConnectionFailed()
+	public void CoopPlayWithoutServerShowsConnectionFailedAndALevelWithoutARoomDisconnects()
 	{
 		Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:1");
 		Harness.Start("menu");
@@ -181,6 +181,11 @@ public class CoopTests : IDisposable
 		Assert.True(Harness.Has("CONNECTION FAILED. PLEASE CHECK YOUR INTERNET CONNECTION AND TRY AGAIN."));
 		Harness.Click("GO BACK");
 		Assert.True(Harness.Has("CO-OP PLAY"));
+		// the room is gone when the level starts: a player with a health pack is sent back too
+		PlayerPrefs.SetInt("HealthPack", 1);
+		EngineHost.LoadScene("level0");
+		EngineHost.Step();
+		Assert.Equal(LevelState.Disconnect, LevelManager.me.levelState);
 	}
 
 	[Fact]
@@ -327,6 +332,7 @@ public class CoopTests : IDisposable
 		// the video covered the game as an interstitial does, so a connection lost after it is noticed
 		PhotonNetwork.Disconnect();
 		UntilHas("DISCONNECTED FROM ROOM\nRETURNING TO MENU...");
+		Assert.False(LevelManager.me.fireButton.enable);
 	}
 
 	[Fact]

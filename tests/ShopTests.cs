@@ -52,6 +52,20 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void TheEquippedPictureIsTheOneItsTableRowNames()
+	{
+		Harness.Start("menu");
+		PlayerPrefs.SetInt("IsSinglePlayer", 1);
+		// pictures out of list order: the rifle has the second one
+		WeaponAttributes table = WeaponAttributes.Load(true, string.Empty);
+		table.PrimaryWeapons[0].Texture = 1;
+		table.PrimaryWeapons[1].Texture = 0;
+		table.Save();
+		Level();
+		Assert.Equal(2, Bars("Submachine Gun"));
+	}
+
+	[Fact]
 	public void OpensBeforeTheFirstWaveAndClosingGivesTheButtonsBack()
 	{
 		Harness.Start("menu");

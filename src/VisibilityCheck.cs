@@ -60,8 +60,9 @@ public class VisibilityCheck : MonoBehaviour {
 																if(!visibleObjects.Contains(id)){
 																		visibleObjects.Add(id);
 																		for(int i = 0; i < hit.transform.renderer.materials.Length; i++){
-																				if(hit.transform.renderer.materials[i] != null)
+																				if(hit.transform.renderer.materials[i] != null){
 																						hit.transform.renderer.materials[i].mainTexture = null;
+																				}
 																		}
 																}
 																farPoint = hit.point;

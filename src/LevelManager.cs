@@ -185,7 +185,7 @@ public class LevelManager : MonoBehaviour {
 			#region is Online
 			if(!isSinglePlayer && PhotonNetwork.inRoom){
 				gameLogTimer += Time.deltaTime;
-				if(gameLogTimer > 3.0f){
+				if(gameLogTimer > Constants.GameLogTimeout){
 					gameLogTimer = 0.0f;
 					DeleteLineFromGameLog();
 				}
@@ -203,7 +203,7 @@ public class LevelManager : MonoBehaviour {
 					case LevelState.Starting:
 					{
 						startTimer += Time.deltaTime;
-						if(startTimer >= 8.0f){
+						if(startTimer >= Constants.StartTimeout){
 							StartNewWave();
 						}
 						break;
@@ -213,14 +213,14 @@ public class LevelManager : MonoBehaviour {
 					{
 						// At most 12 zombies are alive at once, and the spawn timer only advances
 						// while the wave still has zombies left to spawn.
-						if(accumNumberOfZombies < targetNumberOfZombies && currentNumberOfZombies < 12){
+						if(accumNumberOfZombies < targetNumberOfZombies && currentNumberOfZombies < Constants.MaxConcurrentZombies){
 							zombieSpawnTimer += Time.deltaTime;
 							if(zombieSpawnTimer >= Constants.ZombieSpawnTimeout(currentWave)){
 								// Bosses come only on every third wave, once the wave has passed
 								// its halfway spawn count, and then only when the spawn count is a
 								// multiple of 10. For example, on wave 3 with a target of 12, a
 								// boss spawns at the 10th spawn, since 10 * 2 > 12.
-								if(currentWave % 3 == 0 && accumNumberOfZombies % 10 == 0 && accumNumberOfZombies * 2 > targetNumberOfZombies)
+								if(currentWave % Constants.BossWave == 0 && accumNumberOfZombies % 10 == 0 && accumNumberOfZombies * 2 > targetNumberOfZombies)
 									SpawnZombie(ZombieSpawn.Ground, true);
 								else
 									SpawnZombie();
@@ -239,7 +239,7 @@ public class LevelManager : MonoBehaviour {
 						// break lasts 3 s. Non-master clients advance their copy at normal speed
 						// below; their copy is only used to draw the bar.
 						betweenWavesTimer += Time.deltaTime * betweenWavesTimerMultiplier;
-						if(betweenWavesTimer >= 30f){
+						if(betweenWavesTimer >= Constants.BetweenWavesTimeout){
 							StartNewWave();
 						}
 						break;
@@ -263,7 +263,7 @@ public class LevelManager : MonoBehaviour {
 			{
 				disconnectTimer += Time.deltaTime;
 				// A disconnected client shows the notice for 3 s before loading the menu.
-				if(disconnectTimer >= 3.0f)
+				if(disconnectTimer >= Constants.DisconnectTimeout)
 					Application.LoadLevel("menu");
 			}
 			
@@ -275,7 +275,7 @@ public class LevelManager : MonoBehaviour {
 			
 			// An interstitial is requested every 240 s. RequestFullscreenAd itself also enforces
 			// at least 30 s between requests.
-			if(Time.time > lastAdShowTime + 240f)
+			if(Time.time > lastAdShowTime + Constants.NextInterstitialAdShowDelay)
 				RequestFullscreenAd();
 		}
 	}
@@ -350,7 +350,7 @@ public class LevelManager : MonoBehaviour {
 		
 		//player settings
 		if(!PlayerPrefs.HasKey("Coins"))
-			PlayerPrefs.SetInt("Coins", 5000);
+			PlayerPrefs.SetInt("Coins", Constants.StartingCoins);
 		coins = PlayerPrefs.GetInt("Coins");
 		if(!PlayerPrefs.HasKey("ExperiencePoints"))
 			PlayerPrefs.SetInt("ExperiencePoints", 0);
@@ -625,7 +625,7 @@ public class LevelManager : MonoBehaviour {
 	{
 		// A kill adds a flat 2 on top of the damage dealt. In multiplayer the score is sent to the
 		// hitting player, so each client credits only its own earnings.
-		float totalScore = damage + ((killed) ? 2.0f : 0.0f);
+		float totalScore = damage + ((killed) ? Constants.KillScore : 0.0f);
 		int totalKills = ((killed) ? 1 : 0);
 		
 		if(isSinglePlayer)
@@ -692,7 +692,7 @@ public class LevelManager : MonoBehaviour {
 	
 	public void ToggleFastBreak(bool isOn){
 		if(isOn){
-			betweenWavesTimerMultiplier = 10f;
+			betweenWavesTimerMultiplier = Constants.BetweenWavesFast;
 		}
 		else{
 			betweenWavesTimerMultiplier = 1f;
@@ -1016,7 +1016,7 @@ public class LevelManager : MonoBehaviour {
 	public void UseHealthPack(){
 		healthPacks -= 1;
 		PlayerPrefs.SetInt("HealthPack", healthPacks);
-		fpsPlayer.HealPlayer(60f, 60f);
+		fpsPlayer.HealPlayer(Constants.FirstAidKitButtonHeal, Constants.FirstAidKitButtonHeal);
 		CheckHealthPackButton();
 	}
 	
@@ -1025,7 +1025,7 @@ public class LevelManager : MonoBehaviour {
 		{
 			// The bar fills over the 30 s break. When it is full while still on break, the client
 			// is waiting for the master to start the wave.
-			float timerRatio = Mathf.Min(1.0f, betweenWavesTimer/30f);
+			float timerRatio = Mathf.Min(1.0f, betweenWavesTimer/Constants.BetweenWavesTimeout);
 			if(levelState == LevelState.BetweenWaves){
 				GUI.DrawTexture(new Rect(gridWidth * 12.5f, gridHeight * 0.1f, gridWidth * 15, gridHeight * 0.2f), timerBgTex);
 				GUI.DrawTexture(new Rect(gridWidth * 12.5f, gridHeight * 0.1f, gridWidth * 15 * timerRatio, gridHeight * 0.2f), timerTex);
@@ -1248,7 +1248,7 @@ public class LevelManager : MonoBehaviour {
 		try{
 			// This runs off the main thread. If it is not aborted within 45 s of being sent to the
 			// background, it restarts the queue and disconnects.
-			Thread.Sleep(45000);
+			Thread.Sleep(Constants.WatchDogDisconnectionTimeout * 1000);
 			PhotonNetwork.isMessageQueueRunning = true;
 			PhotonNetwork.Disconnect();
 			Debug.Log("Photon Disconnected Due To Background Inactivity");
@@ -1366,7 +1366,7 @@ public class LevelManager : MonoBehaviour {
 	private void RequestFullscreenAd(){
 		// This throttles all callers, including wave breaks, deaths and OnDestroy, to one request
 		// per 30 s.
-		if(Time.time > lastAdShowTime + 30f){
+		if(Time.time > lastAdShowTime + Constants.MinInterstitialAdShowDelay){
 			lastAdShowTime = Time.time;
 			Utility.RequestAdmobInterstitial();
 		}

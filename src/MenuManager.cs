@@ -159,8 +159,7 @@ public class MenuManager : MonoBehaviour
 		}
 		
 		Application.targetFrameRate = 60;
-		// -1 equals SleepTimeout.NeverSleep, so the screen stays on in the menu.
-		Screen.sleepTimeout = - 1;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		
 		
 		// Set up screen sizes.
@@ -208,12 +207,12 @@ public class MenuManager : MonoBehaviour
 		isJoystickOnPrev = !isJoystickOn;
 		
 		// Default sensitivity is 2.0, inside the 0.1 to 3.0 slider range used in Options.
-		if (!PlayerPrefs.HasKey("Sensitivity")) PlayerPrefs.SetFloat("Sensitivity", 2.0f); 
-		sensitivity = PlayerPrefs.GetFloat("Sensitivity", 2.0f);
+		if (!PlayerPrefs.HasKey("Sensitivity")) PlayerPrefs.SetFloat("Sensitivity", Constants.DefaultSensitivitySetting); 
+		sensitivity = PlayerPrefs.GetFloat("Sensitivity", Constants.DefaultSensitivitySetting);
 		
 		// Default quality index is 2. It is also the "HIGH" entry of the three-item selection
 		// grid, whose indices are passed straight to QualitySettings.
-		if (!PlayerPrefs.HasKey("GraphicsSetting")) PlayerPrefs.SetInt("GraphicsSetting", 2); 
+		if (!PlayerPrefs.HasKey("GraphicsSetting")) PlayerPrefs.SetInt("GraphicsSetting", Constants.DefaultGraphicsSetting); 
 		graphicsSetting = PlayerPrefs.GetInt("GraphicsSetting");
 		graphicsSettingPrev = graphicsSetting;
 		QualitySettings.SetQualityLevel(graphicsSetting);
@@ -1519,7 +1518,7 @@ public class MenuManager : MonoBehaviour
     {
         try
         {
-            Thread.Sleep(1000 * 45);
+            Thread.Sleep(1000 * Constants.WatchDogDisconnectionTimeout);
 			
             PhotonNetwork.isMessageQueueRunning = true;
 			

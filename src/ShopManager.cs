@@ -134,8 +134,8 @@ public class ShopManager : MonoBehaviour
 		largeFontSize = Mathf.FloorToInt(fontSize * 1.2f);
 		xLargeFontSize = Mathf.FloorToInt(fontSize * 1.8f);
 
-		// Seed defaults on first run so the GetInt calls below always read a stored value; 8 and
-		// 12 are the starting weapon-array indices.
+		// Seed defaults on first run so the GetInt calls below always read a stored value; the
+		// default weapons are the starting weapon-array indices.
 		if(!PlayerPrefs.HasKey("EquippedPrimaryShopIndex"))
 		{
 			PlayerPrefs.SetInt("EquippedPrimaryShopIndex", 0);
@@ -148,12 +148,12 @@ public class ShopManager : MonoBehaviour
 
 		if(!PlayerPrefs.HasKey("EquippedPrimaryWeaponsIndex"))
 		{
-			PlayerPrefs.SetInt("EquippedPrimaryWeaponsIndex", 8);
+			PlayerPrefs.SetInt("EquippedPrimaryWeaponsIndex", Constants.DefaultPrimaryWeapon);
 		}
 
 		if(!PlayerPrefs.HasKey("EquippedSecondaryWeaponsIndex"))
 		{
-			PlayerPrefs.SetInt("EquippedSecondaryWeaponsIndex", 12);
+			PlayerPrefs.SetInt("EquippedSecondaryWeaponsIndex", Constants.DefaultSecondaryWeapon);
 		}
 
 		equippedPrimaryShopIndex = PlayerPrefs.GetInt("EquippedPrimaryShopIndex");

@@ -6,9 +6,7 @@ public static class FileTools {
 	/// it.
 	/// </summary>
 	public static string Read (string path) {
-				string content = string.Empty;
-				content = File.ReadAllText (path);
-				return content;
+				return File.ReadAllText (path);
 		}
 
 		public static void Write (string path, string contents) {

@@ -346,7 +346,7 @@ public class LevelManager : MonoBehaviour {
 		
 		// The int overload excludes Count, so any spawn point can be chosen. An empty spawn list
 		// would throw here.
-		playerSpawnPoint = playerSpawnPoints[(int)(UnityEngine.Random.Range(0, playerSpawnPoints.Count))];
+		playerSpawnPoint = playerSpawnPoints[UnityEngine.Random.Range(0, playerSpawnPoints.Count)];
 		
 		//player settings
 		if(!PlayerPrefs.HasKey("Coins"))
@@ -439,7 +439,7 @@ public class LevelManager : MonoBehaviour {
 		// The kit carrier is drawn from the second half of the wave, with the int overload so the
 		// upper bound is exclusive. With a target of 29 it is a number from 14 to 28. It is
 		// compared against this wave's kills, numberOfKilledZombies.
-		healthPackZombie = (int)UnityEngine.Random.Range((int)(targetNumberOfZombies * 0.5f), targetNumberOfZombies);
+		healthPackZombie = UnityEngine.Random.Range((int)(targetNumberOfZombies * 0.5f), targetNumberOfZombies);
 		levelState = LevelState.PlayingWave;
 		SpawnZombie();
 		isRevived = false;
@@ -506,7 +506,7 @@ public class LevelManager : MonoBehaviour {
 		if(isBoss && zombieSpawn == ZombieSpawn.Crawler){
 			// Shifting the value down by 1 to 3 moves a boss off the Crawler value. The result
 			// depends on the enum's numeric layout.
-			zombieSpawn = zombieSpawn - (int)UnityEngine.Random.Range(1, 4);
+			zombieSpawn = zombieSpawn - UnityEngine.Random.Range(1, 4);
 		}
 		
 		//use different spawn points according to spawn type
@@ -535,13 +535,13 @@ public class LevelManager : MonoBehaviour {
 		}
 		//for offline instantiate
 		if(isSinglePlayer){
-			zombie = Instantiate((isBoss) ? bossZombies[(int)UnityEngine.Random.Range(0, bossZombies.Length)] : zombies[(int)UnityEngine.Random.Range(0, zombies.Length)], pointToSpawnZombie.position, pointToSpawnZombie.rotation) as GameObject;
+			zombie = Instantiate((isBoss) ? bossZombies[UnityEngine.Random.Range(0, bossZombies.Length)] : zombies[UnityEngine.Random.Range(0, zombies.Length)], pointToSpawnZombie.position, pointToSpawnZombie.rotation) as GameObject;
 		}
 		//for online network creation
 		else{
 			zombie = NetworkZombie.Create(
-						(isBoss) ? 		Strings.ZombieBossPrefabNames[(int)UnityEngine.Random.Range(0, Strings.ZombieBossPrefabNames.Length)] : 
-										Strings.ZombiePrefabNames[(int)UnityEngine.Random.Range(0, Strings.ZombiePrefabNames.Length)], 
+						(isBoss) ? 		Strings.ZombieBossPrefabNames[UnityEngine.Random.Range(0, Strings.ZombieBossPrefabNames.Length)] : 
+										Strings.ZombiePrefabNames[UnityEngine.Random.Range(0, Strings.ZombiePrefabNames.Length)], 
 					pointToSpawnZombie.position, pointToSpawnZombie.rotation
 			);
 		}
@@ -859,7 +859,7 @@ public class LevelManager : MonoBehaviour {
 		
 		watchCam.SetActive(true);
 		// Position and rotation come from the same randomly drawn watch point.
-		Transform watchPosition = watchPositions[(int)UnityEngine.Random.Range(0, watchPositions.Count)];
+		Transform watchPosition = watchPositions[UnityEngine.Random.Range(0, watchPositions.Count)];
 		watchCam.transform.position = watchPosition.position;
 		watchCam.transform.rotation = watchPosition.rotation;
 		UpdateButtons();
@@ -1266,7 +1266,7 @@ public class LevelManager : MonoBehaviour {
 			if(player != null)
 				player.SetActive(false);
 			watchCam.SetActive(true);
-			Transform watchPosition = watchPositions[(int)UnityEngine.Random.Range(0, watchPositions.Count)];
+			Transform watchPosition = watchPositions[UnityEngine.Random.Range(0, watchPositions.Count)];
 			watchCam.transform.position = watchPosition.position;
 			watchCam.transform.rotation = watchPosition.rotation;
 			disconnectTimer = 0.0f;

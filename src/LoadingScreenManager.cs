@@ -20,9 +20,9 @@ public class LoadingScreenManager : MonoBehaviour
 	{
 		Time.timeScale = 1f;
 		loading.text=Strings.Hints[UnityEngine.Random.Range(0, Strings.Hints.Length)];
-		if (!Mathf.Approximately (((float)Screen.width / (float)Screen.height), 1.7777778f)) {
+		if (!Mathf.Approximately (((float)Screen.width / Screen.height), 1.7777778f)) {
 			// On a 4:3 screen this is 0.444, so each object shifts 2.22 units toward x = 0.
-			float lenToMove=1.7777778f-(float)Screen.width / (float)Screen.height;
+			float lenToMove=1.7777778f-(float)Screen.width / Screen.height;
 			this.progressBar.gameObject.transform.position +=new Vector3(-Mathf.Sign (this.progressBar.gameObject.transform.position.x)*lenToMove*moveButtonsOffset,0f,0f);
 			this.loading.gameObject.transform.position +=new Vector3(-Mathf.Sign (this.loading.gameObject.transform.position.x)*lenToMove*moveButtonsOffset,0f,0f);
 		}

@@ -1369,7 +1369,7 @@ public class MenuManager : MonoBehaviour
     void OnTouch()
     {
         // Movement since the previous frame, in pixels. This is the input for ScrollSpeed.
-        deltaPosition = (Vector3)Input.mousePosition - prevMousePosition;
+        deltaPosition = Input.mousePosition - prevMousePosition;
 
 		switch (scrollType)
 		{
@@ -1386,7 +1386,7 @@ public class MenuManager : MonoBehaviour
 				break;
 		}
         
-        prevMousePosition = (Vector3)Input.mousePosition;
+        prevMousePosition = Input.mousePosition;
     }
 
     Vector2 ScrollSpeed()

@@ -162,7 +162,7 @@ public class NetworkZombie : Photon.MonoBehaviour {
 					rigidbody.isKinematic = speed == 1f;
 					
 					zombieState = (ZombieState)((int)stream.ReceiveNext());
-					int f = (int)stream.ReceiveNext();
+					stream.ReceiveNext();
 				}
 			}
 		}

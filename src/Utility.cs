@@ -47,7 +47,7 @@ public class Utility {
 		public static float CurrentXPLevelUpRatio (int experiencePoints) {
 				int t = LevelStartXP (experiencePoints);
 				int g = UntilNextLevel (experiencePoints);
-				return Mathf.Clamp ((float)(experiencePoints - t) / (float)(g - t), 0, 1);
+				return Mathf.Clamp ((float)(experiencePoints - t) / (g - t), 0, 1);
 		}
 
 		/// <summary>

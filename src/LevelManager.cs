@@ -867,15 +867,15 @@ public class LevelManager : MonoBehaviour {
 		RequestFullscreenAd();
 	}
 	
-	public void UpdatePlayerState(Transform plyer, bool alive){
+	public void UpdatePlayerState(Transform playerTransform, bool alive){
 		if(alive){
-			if(!activePlayers.Contains(plyer)){
-				activePlayers.Add(plyer);
+			if(!activePlayers.Contains(playerTransform)){
+				activePlayers.Add(playerTransform);
 			}
 		}
 		else{
-			if(activePlayers.Contains(plyer)){
-				activePlayers.Remove(plyer);
+			if(activePlayers.Contains(playerTransform)){
+				activePlayers.Remove(playerTransform);
 			}
 		}
 		
@@ -1318,12 +1318,12 @@ public class LevelManager : MonoBehaviour {
 		}
 	}
 	
-	void OnPhotonPlayerDisconnected(PhotonPlayer newPlayer){
+	void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer){
 		//update the new number of players
 		numberOfPlayers = PhotonNetwork.playerList.Length;
 		
 		//report player left
-		AddTextToGameLog(newPlayer.name + " left the game");
+		AddTextToGameLog(otherPlayer.name + " left the game");
 	}
 	
 	void OnDisconnectedFromPhoton(){

@@ -45,9 +45,9 @@ public class Utility {
 		/// negative ratio.
 		/// </summary>
 		public static float CurrentXPLevelUpRatio (int experiencePoints) {
-				int t = LevelStartXP (experiencePoints);
-				int g = UntilNextLevel (experiencePoints);
-				return Mathf.Clamp ((float)(experiencePoints - t) / (g - t), 0, 1);
+				int levelStartXP = LevelStartXP (experiencePoints);
+				int nextLevelXP = UntilNextLevel (experiencePoints);
+				return Mathf.Clamp ((float)(experiencePoints - levelStartXP) / (nextLevelXP - levelStartXP), 0, 1);
 		}
 
 		/// <summary>

@@ -28,9 +28,9 @@ public class VisibilityCheck : MonoBehaviour {
 						RaycastHit[] hits;
 						// Rays are spaced every 2 degrees on both axes, in the camera's own axes: the yaw
 						// spans the horizontal field of view, the pitch the vertical one.
-						for(float vertical = -horizontalFov/2f; vertical < horizontalFov/2f; vertical+=2) {
-								for(float horizontal = -fov /2f; horizontal < fov/2f; horizontal+=2) {
-										Quaternion rotation = Quaternion.Euler(horizontal, vertical, 0);
+						for(float yaw = -horizontalFov/2f; yaw < horizontalFov/2f; yaw+=2) {
+								for(float pitch = -fov /2f; pitch < fov/2f; pitch+=2) {
+										Quaternion rotation = Quaternion.Euler(pitch, yaw, 0);
 										Ray ray = new Ray(myTransform.position, (myTransform.rotation * rotation * Vector3.forward).normalized);
 										hits = Physics.RaycastAll(ray, far);
 										// RaycastAll returns the hits in no set order, so they are taken nearest first.

@@ -134,8 +134,7 @@ public class ShopManager : MonoBehaviour
 		largeFontSize = Mathf.FloorToInt(fontSize * 1.2f);
 		xLargeFontSize = Mathf.FloorToInt(fontSize * 1.8f);
 
-		// Seed defaults on first run so the GetInt calls below always read a stored value; the
-		// default weapons are the starting weapon-array indices.
+		// Seed defaults on first run so the GetInt calls below always read a stored value.
 		if(!PlayerPrefs.HasKey("EquippedPrimaryShopIndex"))
 		{
 			PlayerPrefs.SetInt("EquippedPrimaryShopIndex", 0);
